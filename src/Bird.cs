@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Bird : MonoBehaviour
+{
+	// Start of effect
+	public Transform pooPosition;
+}

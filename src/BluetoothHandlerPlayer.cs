@@ -1,0 +1,65 @@
+using UnityEngine;
+
+public class BluetoothHandlerPlayer : MonoBehaviour
+{
+    private static BluetoothHandlerPlayer _instance;
+   
+    public static BluetoothHandlerPlayer Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType(typeof(BluetoothHandlerPlayer)) as BluetoothHandlerPlayer;
+            }
+            return _instance;
+        }
+    }
+
+   
+    public void Awake()
+    {
+        name = "BluetoothHandler";
+    }
+   
+   
+    public void BlueToothDidRecieve (string message)
+    {
+        if(OnRecieve != null)
+        {
+            OnRecieve(message);
+        }
+    }
+   
+    public void BlueToothDidConnect (string message)
+    {
+        clientID = message;
+        if(OnConnect != null)
+        {
+            OnConnect();
+        }
+    }
+   
+    public void BlueToothDidCancel (string message)
+    {
+        if(OnCancel != null)
+        {
+            OnCancel();
+        }
+    }
+   
+    public void BlueToothDidDisconnect (string message)
+    {
+        if(OnDisconnect != null)
+        {
+            OnDisconnect();
+        }
+    }
+   
+    public static string clientID;
+    public System.Action<string> OnRecieve;
+    public System.Action OnConnect;
+    public System.Action OnDisconnect;
+    public System.Action OnCancel;
+   
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Takes every behaviour from UIGauge unchanged.
+/// </summary>
+public class UIComboGauge : UIGauge
+{
+}
