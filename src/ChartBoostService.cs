@@ -109,7 +109,7 @@ public class ChartBoostService : IAdService
     }
 
 
-    public static void ShowInterstitial(InterstitialLocation location, Action onClick, Action onDismiss)
+    public static void ShowInterstitial(InterstitialLocation location, Action onClick = null, Action onDismiss = null)
     {
         Interstitial interstitial = GetInterstitial(location);
 

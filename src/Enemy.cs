@@ -527,9 +527,9 @@ public class Enemy : MonoBehaviour {
         // play anim
         _anim.Play(attackAnimation);
         _anim.CrossFadeQueued(attackAnimationIdle, 0.1f);
-        // Weapons other than burger and ramen get a one-second spin wind-up; the rotation is then
+        // Weapons other than burger get a one-second spin wind-up; the rotation is then
         // restored so Align and aiming start from the previous facing.
-        if (type != Shuriken.ShurikenType.Burger && type != Shuriken.ShurikenType.Ramen) {
+        if (type != Shuriken.ShurikenType.Burger) {
             // spin before the throw
             Quaternion oldRotation = cachedTransform.rotation;
             float timer = 0f;

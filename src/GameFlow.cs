@@ -52,7 +52,7 @@ public class GameFlow : MonoBehaviour
 
         InitStateMachine();
 
-        if (_gameManager.Timeline.levelDefinition.gameType == LevelDefinition.GameType.Clock)
+        if (_gameManager.Timeline.levelDefinition.gameType == LevelDefinition.GameType.Story)
         {
             _gameHUD.SetTimer(_gameManager.Timeline.levelDefinition.TotalTime);
         }
@@ -315,7 +315,7 @@ public class GameFlow : MonoBehaviour
         {
             gameTime += Time.deltaTime;
 
-            if (_gameManager.Timeline.levelDefinition.gameType == LevelDefinition.GameType.Clock)
+            if (_gameManager.Timeline.levelDefinition.gameType == LevelDefinition.GameType.Story)
             {
                 _gameHUD.SetTimer(_timeline.levelDefinition.TotalTime - gameTime);
             }

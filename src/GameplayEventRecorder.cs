@@ -26,7 +26,7 @@ public class GameplayEventRecorder {
     }
 
     //新增事件
-    public void AddEvent(EventType eventType, object param) {
+    public void AddEvent(EventType eventType, object param = null) {
         // Events sent while inactive are dropped, not queued.
         if (isActive) _gameplayEvents.Add(new GameplayEvent(eventType, Time.time - startTime, param));
     }

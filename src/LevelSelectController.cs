@@ -193,7 +193,7 @@ public partial class LevelSelectController : BaseMenuController
             GameModePanel.Instance.Show(
                 () =>
                 {
-                    if (GameModePanel.SelectedGameType == GameModePanel.GameType.Story)
+                    if (GameModePanel.SelectedGameType == LevelDefinition.GameType.Story)
                     {
                         _gameType = LevelDefinition.GameType.Story;
                         OnGameMode();

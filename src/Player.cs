@@ -254,7 +254,7 @@ public class Player : MonoBehaviour {
         _stateMachine.Fire(_fallTrigger, damage);
     }
 
-    public virtual void Init(GameManager gameManager, bool proxy)
+    public virtual void Init(GameManager gameManager, bool proxy = false)
     {
         _inputManager = new InputManager();
 

@@ -56,7 +56,7 @@ public class Shuriken : MonoBehaviour
     private Transform _cachedTransform;
     private Rigidbody _cachedRigidbody;
 
-    public void Init(GameManager manager, int ownerIndex, Action<Shuriken> act = null)
+    public void Init(GameManager manager, int ownerIndex = -1, Action<Shuriken> act = null)
     {
         _cachedTransform = transform;
         _cachedRigidbody = rigidbody;

@@ -131,13 +131,13 @@ public class SocialScoreRanking : MonoBehaviour
                                 }
                             });
                         }
-                    }, confirmText: "Yes", cancelText: "No");
+                    }, "Yes", "No");
             }
             else
             {
                 this.LoadScores();
             }
-        }, requestPermissions: false);
+        }, useCached: false);
     }
 
     public void LoadScores()

@@ -9,7 +9,7 @@ public class StaticUI : MonoBehaviour {
 	/// Parents this object under that camera, then offsets it by zPos along its local Z axis so
 	/// popups can be layered by depth.
 	/// </summary>
-	protected void AttachToUI(float zPos) {
+	protected void AttachToUI(float zPos = 0) {
 		Camera cam = NGUITools.FindCameraForLayer(gameObject.layer);
         GameUtil.Attach(cam.transform, transform, true);
 		GameUtil.MoveZAxis(transform, zPos, Space.Self);

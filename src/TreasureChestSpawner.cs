@@ -150,9 +150,9 @@ public class TreasureChestSpawner : GameManagable   {
 
                 for (var i = 0; i < itemChances.Length; i ++ )
                 {
-                    if (itemChances[i].itemType == BonusItem.BonusType.FloatingItem)
+                    if (itemChances[i].itemType == BonusItem.BonusType.SecondChance)
                     {
-                        // The floating item joins the draw only while the restart count is under
+                        // The second-chance item joins the draw only while the restart count is under
                         // 5.
                         if (GameParameters.Instance.inParameters.numOfRestart < 5)
                         {

@@ -524,7 +524,7 @@ public class Tutorial : MonoBehaviour
     /// </summary>
     private void DoTutorial(string title, string help, string routine, bool top = true)
     {
-        TutorialHud.MenuPos orientation = top ? TutorialHud.MenuPos.Top : TutorialHud.MenuPos.Lower;
+        TutorialHud.MenuPos orientation = top ? TutorialHud.MenuPos.Top : TutorialHud.MenuPos.Bottom;
         hud.HidePopup();
         hud.StopJumpIndicator();
         hud.StopStrafeIndicator();
@@ -543,7 +543,7 @@ public class Tutorial : MonoBehaviour
                 hud.HideHand();
                 hud.HideButton();
                 hud.ShowPopup("Try It!", 1f);
-                hud.ShowMessage(top ? TutorialHud.MenuPos.Top : TutorialHud.MenuPos.Lower, "[ff0000]Try It: [-]" + help);
+                hud.ShowMessage(top ? TutorialHud.MenuPos.Top : TutorialHud.MenuPos.Bottom, "[ff0000]Try It: [-]" + help);
                 hud.ShowButton();
                 StartCoroutine("Perform" + routine);
                 // The practice coroutine loops forever. This callback is the only thing that stops

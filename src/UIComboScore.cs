@@ -56,7 +56,7 @@ public class UIComboScore : MonoBehaviour
         // the number.
         for (int iparam = 0; iparam < parameters.levels.Length; iparam++)
         {
-            ScoreComboParameters.ScoreComboLevel level = parameters.levels[iparam];
+            ScoreComboParameters.Level level = parameters.levels[iparam];
 
             if (combo == level.score)
             {

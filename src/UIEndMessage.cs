@@ -37,7 +37,7 @@ public class UIEndMessage : MonoBehaviour
         loseText.text = _gameHUD.menuText.loseText;
         // Only the screen for the current game type is initialised, and EndSequence shows the same
         // one.
-        if (_gameManager.Timeline.levelDefinition.gameType == GameUtil.GameType.Story)
+        if (_gameManager.Timeline.levelDefinition.gameType == LevelDefinition.GameType.Story)
         {
             resultsScreenStory.Init(_gameManager);
         }
@@ -76,7 +76,7 @@ public class UIEndMessage : MonoBehaviour
         yield return new WaitForSeconds(1);
         onFinished();
 
-        if (_gameManager.Timeline.levelDefinition.gameType == GameUtil.GameType.Story)
+        if (_gameManager.Timeline.levelDefinition.gameType == LevelDefinition.GameType.Story)
         {
             resultsScreenStory.Show(context);
         }

@@ -19,7 +19,7 @@ public class UIStartMessage : MonoBehaviour
     {
         // Story levels show chaosText filled with the level's total time, floored to whole
         // seconds, instead of the plain ready text.
-        if (_gameManager.Timeline.levelDefinition.gameType == GameUtil.GameType.Story)
+        if (_gameManager.Timeline.levelDefinition.gameType == LevelDefinition.GameType.Story)
         {
             readyText.text = string.Format(_gameHUD.menuText.chaosText, Mathf.FloorToInt(_gameManager.Timeline.levelDefinition.TotalTime));
         }
