@@ -55,7 +55,7 @@ namespace UnityEngine
         public static string PrefsPath = "playerprefs.json";
 
         /// <summary>What the device answers for getPackageName.</summary>
-        public static string PackageName = "com.example.game";
+        public static string PackageName = "";
 
         class Invocation
         {
@@ -440,7 +440,11 @@ namespace UnityEngine
             return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
         }
 
-        public static void Save() { File.WriteAllText(EngineLoop.PrefsPath, JsonSerializer.Serialize(Values)); }
+        public static void Save()
+        {
+            var options = new JsonSerializerOptions { WriteIndented = true, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+            File.WriteAllText(EngineLoop.PrefsPath, JsonSerializer.Serialize(Values, options));
+        }
     }
 
     public static class Debug

@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the host does, with its own PlayerPrefs file, and runs the host's typed commands,
+/// returning what they print.
+/// </summary>
+public static class Session
+{
+    public static void Start(bool keepPrefs = false)
+    {
+        EngineLoop.Reset();
+        if (!keepPrefs)
+        {
+            EngineLoop.PrefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+        }
+        Run(Program.Start);
+    }
+
+    public static string Run(params string[] commands)
+    {
+        return Run(() =>
+        {
+            foreach (string command in commands)
+            {
+                Program.Execute(command, Console.Out);
+            }
+        });
+    }
+
+    public static string Run(Action action)
+    {
+        TextWriter old = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(old);
+        }
+        return output.ToString();
+    }
+}
