@@ -35,7 +35,7 @@ public class UISprite : UIWidget
 }
 
 public class UISlicedSprite : UISprite { }
-public class UIFilledSprite : UISprite { public float fillAmount = 1f; }
+public class UIFilledSprite : UISprite { }
 public class UITexture : UIWidget { }
 public class UIButton : MonoBehaviour { }
 
@@ -67,7 +67,6 @@ public class UIImageButton : MonoBehaviour
 {
     public UISprite target;
     public string normalSprite;
-    public string hoverSprite;
     public string pressedSprite;
 }
 

@@ -239,13 +239,6 @@ namespace UnityEngine
         public override Bounds bounds { get { return WorldBox(center, size); } }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public override Bounds bounds { get { return WorldBox(center, Vector3.one * radius * 2f); } }
-    }
-
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
     public enum RigidbodyConstraints { None, FreezeAll }
 
@@ -335,7 +328,6 @@ namespace UnityEngine
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isVisible { get { return _visible; } }
         public Material material { get { if (m_Materials.Length == 0) m_Materials = new[] { new Material(Shader.Find("Diffuse")) }; return m_Materials[0]; } set { m_Materials = new[] { value }; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials { get { return m_Materials; } set { m_Materials = value; } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 

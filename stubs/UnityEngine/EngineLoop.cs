@@ -323,7 +323,7 @@ namespace UnityEngine
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None, A, K, Escape, Space, Return }
+    public enum KeyCode { None, A, K }
 
     public struct Touch
     {
@@ -337,15 +337,13 @@ namespace UnityEngine
     {
         static Touch[] _touches = new Touch[0];
         static Vector2 _last;
-        static bool _down, _up, _held;
+        static bool _down;
         internal static HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         public static Touch[] touches { get { return _touches; } }
         public static int touchCount { get { return _touches.Length; } }
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButtonDown(int b) { return b == 0 && _down; }
-        public static bool GetMouseButtonUp(int b) { return b == 0 && _up; }
-        public static bool GetMouseButton(int b) { return b == 0 && _held; }
         public static bool GetKey(KeyCode k) { return keys.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return keys.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return keys.Contains(k); }
@@ -357,14 +355,12 @@ namespace UnityEngine
             _last = position;
             mousePosition = position;
             _down = phase == TouchPhase.Began;
-            _up = phase == TouchPhase.Ended;
-            _held = phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
         }
 
         internal static void EndFrame()
         {
             _touches = new Touch[0];
-            _down = _up = _held = false;
+            _down = false;
             keys.Clear();
         }
     }

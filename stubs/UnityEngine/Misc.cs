@@ -76,7 +76,6 @@ namespace UnityEngine
     public class WWW
     {
         public WWW(string url) { this.url = url; }
-        public WWW(string url, WWWForm form) : this(url) { }
 
         public string url { get; private set; }
         public bool isDone { get { return true; } }

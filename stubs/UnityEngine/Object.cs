@@ -72,7 +72,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
     }
 
     public class GameObject : Object
@@ -397,7 +396,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { p = LocalToParent(p); return ReferenceEquals(_parent, null) ? p : _parent.TransformPoint(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return ParentToLocal(ReferenceEquals(_parent, null) ? p : _parent.InverseTransformPoint(p)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public Vector3 position
         {
@@ -462,7 +460,6 @@ namespace UnityEngine
         public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
-        public void LookAt(Transform target) { LookAt(target.position); }
 
         /// <summary>A child by name, or by a path of names ("Panel/Button"); inactive children count.</summary>
         public Transform Find(string name)
