@@ -457,7 +457,7 @@ public static class NGUITools
     /// <summary>The first active camera that draws the layer.</summary>
     public static Camera FindCameraForLayer(int layer)
     {
-        return Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => (c.cullingMask & (1 << layer)) != 0);
+        return Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << layer)) != 0);
     }
 
     public static AudioSource PlaySound(AudioClip clip, float volume, float pitch)

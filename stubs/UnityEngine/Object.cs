@@ -56,7 +56,7 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);
-                found.AddRange(go._components.Where(c => type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)));
+                found.AddRange(go._components.Where(type.IsInstanceOfType));
             }
             return found.ToArray();
         }
