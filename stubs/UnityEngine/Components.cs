@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
     public enum QueueMode { CompleteOthers, PlayNow }
-    public enum PlayMode { StopSameLayer, StopAll }
 
     [Serializable]
     public class AnimationEvent
@@ -36,7 +35,6 @@ namespace UnityEngine
         public float length { get { return clip.length; } }
         public float normalizedTime { get { return length > 0 ? time / length : 1f; } set { time = value * length; } }
         public float normalizedSpeed { get { return length > 0 ? speed / length : speed; } set { speed = value * length; } }
-        public bool enabled { get { return playing; } set { playing = value; } }
     }
 
     /// <summary>Named clips that advance each frame; a Once clip stops at its end; events are sent as messages when passed.</summary>

@@ -80,16 +80,16 @@ namespace UnityEngine
         {
             Time.Advance();
             foreach (MonoBehaviour b in Behaviours())
-                if (Runs(b) && b._awoken && !b._started) { b._started = true; b.Message("Start", null, false); }
-            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("FixedUpdate", null, false);
+                if (Runs(b) && b._awoken && !b._started) { b._started = true; b.Message("Start", null); }
+            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("FixedUpdate", null);
             Physics.Step(Live());
-            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("Update", null, false);
+            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("Update", null);
             RunInvokes();
             RunCoroutines(false);
             foreach (Animation a in Live().Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<Animation>()).ToList())
                 if (a.enabled && !a._destroyed) a.Advance(Time.deltaTime);
             if (TweenStep != null) TweenStep();
-            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("LateUpdate", null, false);
+            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("LateUpdate", null);
             Renderer.CheckVisibility(Live());
             RunCoroutines(true);
             RunDestroys();
@@ -279,7 +279,7 @@ namespace UnityEngine
                 if (Time.time < i.time - 1e-5f || !Runs(i.owner)) continue;
                 if (i.repeat > 0) i.time += i.repeat;
                 else invokes.Remove(i);
-                i.owner.Message(i.method, null, false);
+                i.owner.Message(i.method, null);
             }
         }
 

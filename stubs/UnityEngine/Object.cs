@@ -63,11 +63,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object copy = Cloner.Instantiate(original, position, rotation);
-            return copy;
-        }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
     }
 
     public class ScriptableObject : Object
@@ -183,15 +179,9 @@ namespace UnityEngine
         {
             bool received = false;
             foreach (MonoBehaviour b in _components.OfType<MonoBehaviour>().ToArray())
-                received |= b.Message(methodName, value, true);
+                received |= b.Message(methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null)
-        {
-            foreach (Transform t in transform.Subtree().ToArray())
-                if (t.gameObject.activeInHierarchy) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         /// <summary>An active object by name, or by path from a root ("Menu/Panel/Button").</summary>
@@ -200,7 +190,7 @@ namespace UnityEngine
             foreach (GameObject go in EngineLoop.Live())
             {
                 if (!go.activeInHierarchy) continue;
-                if (go.name == name || (name.Contains("/") && go.Path().EndsWith(name) && (go.Path() == name || go.Path().EndsWith("/" + name)))) return go;
+                if (go.name == name || go.Path() == name || go.Path().EndsWith("/" + name)) return go;
             }
             return null;
         }
@@ -280,38 +270,38 @@ namespace UnityEngine
             if (!_awoken)
             {
                 _awoken = true;
-                Message("Awake", null, false);
+                Message("Awake", null);
             }
-            if (enabled && !_destroyed && _gameObject.activeInHierarchy) Message("OnEnable", null, false);
+            if (enabled && !_destroyed && _gameObject.activeInHierarchy) Message("OnEnable", null);
         }
 
         internal override void OnDeactivated()
         {
-            if (enabled && _awoken) Message("OnDisable", null, false);
+            if (enabled && _awoken) Message("OnDisable", null);
             EngineLoop.StopCoroutines(this, null);
         }
 
         internal override void EnabledChanged(bool value)
         {
             if (!_awoken) OnActivated();
-            else Message(value ? "OnEnable" : "OnDisable", null, false);
+            else Message(value ? "OnEnable" : "OnDisable", null);
         }
 
         internal override void OnDestroyed()
         {
             if (_gameObject.activeInHierarchy) OnDeactivated();
-            if (_awoken) Message("OnDestroy", null, false);
+            if (_awoken) Message("OnDestroy", null);
             EngineLoop.StopCoroutines(this, null);
             EngineLoop.CancelInvokes(this, null);
         }
 
         /// <summary>Calls the method of that name at any access level; false when there is none.</summary>
-        internal bool Message(string name, object arg, bool withArg)
+        internal bool Message(string name, object arg)
         {
             var m = EngineLoop.FindMethod(GetType(), name);
             if (m == null) return false;
             var ps = m.GetParameters();
-            object result = EngineLoop.Call(this, m, ps.Length == 0 ? null : new object[] { withArg || arg != null ? arg : null });
+            object result = EngineLoop.Call(this, m, ps.Length == 0 ? null : new[] { arg });
             if (result is IEnumerator) StartCoroutine((IEnumerator)result);
             return true;
         }
