@@ -21,12 +21,7 @@ public class BaseMenuController : MonoBehaviour {
 		Vector3 scale = panel.transform.localScale;
 		panel.SetActive(true);
 		panel.transform.localScale = Vector3.zero;
-		TweenScale tween = TweenScale.Begin(panel, springTime, scale);
-		tween.method = UITweener.Method.EaseInOut;
-		tween.onFinished = (t) => {
-			t.onFinished = null;
-			if(onComplete != null) onComplete();
-		};
+		Spring(panel, scale, onComplete);
 	}
 
 	/// <summary>
@@ -35,13 +30,19 @@ public class BaseMenuController : MonoBehaviour {
 	/// </summary>
 	protected void SpringOut(GameObject panel, System.Action onComplete = null) {
 		Vector3 scale = panel.transform.localScale;
-		TweenScale tween = TweenScale.Begin(panel, springTime, Vector3.zero);
-		tween.method = UITweener.Method.EaseInOut;
-		tween.onFinished = (t) => {
-			t.onFinished = null;
+		Spring(panel, Vector3.zero, () => {
 			panel.SetActive(false);
 			panel.transform.localScale = scale;
 			if(onComplete != null) onComplete();
+		});
+	}
+
+	private void Spring(GameObject panel, Vector3 scale, System.Action onFinished) {
+		TweenScale tween = TweenScale.Begin(panel, springTime, scale);
+		tween.method = UITweener.Method.EaseInOut;
+		tween.onFinished = (t) => {
+			t.onFinished = null;
+			if(onFinished != null) onFinished();
 		};
 	}
 

@@ -68,28 +68,30 @@ namespace UnityEngine
         internal static void Register(GameObject go) { objects.Add(go); }
         internal static List<GameObject> Live() { return objects.Where(g => !g._destroyed).ToList(); }
 
-        static IEnumerable<MonoBehaviour> Behaviours()
-        {
-            return Live().Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<MonoBehaviour>()).ToList();
-        }
-
         static bool Runs(MonoBehaviour b) { return !b._destroyed && b.enabled && b.gameObject.activeInHierarchy; }
+
+        /// <summary>FixedUpdate, Update and LateUpdate reach a behaviour only after its Start.</summary>
+        static void Send(List<MonoBehaviour> behaviours, string message)
+        {
+            foreach (MonoBehaviour b in behaviours) if (Runs(b) && b._started) b.Message(message, null);
+        }
 
         /// <summary>One frame: Start, FixedUpdate, triggers, Update, coroutines, animations, tweens, LateUpdate, end of frame, Destroy and scene load.</summary>
         public static void Step()
         {
             Time.Advance();
-            foreach (MonoBehaviour b in Behaviours())
+            var behaviours = Live().Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<MonoBehaviour>()).ToList();
+            foreach (MonoBehaviour b in behaviours)
                 if (Runs(b) && b._awoken && !b._started) { b._started = true; b.Message("Start", null); }
-            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("FixedUpdate", null);
+            Send(behaviours, "FixedUpdate");
             Physics.Step(Live());
-            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("Update", null);
+            Send(behaviours, "Update");
             RunInvokes();
             RunCoroutines(false);
             foreach (Animation a in Live().Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<Animation>()).ToList())
                 if (a.enabled && !a._destroyed) a.Advance(Time.deltaTime);
             if (TweenStep != null) TweenStep();
-            foreach (MonoBehaviour b in Behaviours()) if (Runs(b)) b.Message("LateUpdate", null);
+            Send(behaviours, "LateUpdate");
             Renderer.CheckVisibility(Live());
             RunCoroutines(true);
             RunDestroys();
