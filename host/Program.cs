@@ -85,10 +85,18 @@ public static class Program
         EngineLoop.Step();
     }
 
-    /// <summary>What NGUI's UICamera sends for a touch on a collider: press, release, then click.</summary>
+    /// <summary>
+    /// What NGUI's UICamera sends for a touch on a collider: press, release, then click. "NAME#N" picks the
+    /// Nth of several active objects of that name, such as copies of one prefab.
+    /// </summary>
     static void Press(string name, TextWriter output)
     {
         GameObject go = GameObject.Find(name);
+        int hash = name.LastIndexOf('#'), n;
+        if (go == null && hash > 0 && int.TryParse(name.Substring(hash + 1), out n))
+            go = Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>()
+                .Where(g => g.activeInHierarchy && (g.name == name.Substring(0, hash) || Path(g.transform).EndsWith(name.Substring(0, hash))))
+                .ElementAtOrDefault(n - 1);
         if (go == null || go.collider == null || !go.collider.enabled)
         {
             output.WriteLine("nothing to press: " + name);
@@ -105,7 +113,7 @@ public static class Program
     static void Show(TextWriter output)
     {
         output.WriteLine("[" + Application.loadedLevelName + "]");
-        foreach (UILabel label in Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>())
+        foreach (UILabel label in Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().Where(l => l.enabled))
             output.WriteLine(Path(label.transform) + ": " + label.text);
     }
 

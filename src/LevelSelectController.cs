@@ -101,8 +101,9 @@ public partial class LevelSelectController : BaseMenuController
 
 
     /// <summary>
-    /// Unlocks only after a win. Initial levels are always added, then the unlock-order entry for
-    /// the last played level. Levels already unlocked are skipped so the list has no duplicates.
+    /// Unlocks only after a win, once per win. Initial levels are always added, then the unlock-order
+    /// entry for the last played level. Levels already unlocked are skipped so the list has no
+    /// duplicates.
     /// </summary>
     void UnlockNewLevels()
     {
@@ -110,6 +111,7 @@ public partial class LevelSelectController : BaseMenuController
         {
             return;
         }
+        GameParameters.Instance.outParameters.win = false;
 
         var unlockedLevels = UserSession.Instance.GameState.UnlockedLevels;
 
@@ -212,7 +214,7 @@ public partial class LevelSelectController : BaseMenuController
         }
     }
 
-    List<LevelIconItem> _levelIconItems;
+    List<LevelIconItem> _levelIconItems = new List<LevelIconItem>();
     public static LevelDefinition.GameType lastGameType;
     LevelDefinition.GameType _gameType;
 

@@ -13,10 +13,10 @@ public class LevelUnlockOrder : ScriptableObject
     public LevelUnlockItem[] levelUnlockItems;
 
     /// <summary>
-    /// Throws when no entry or more than one entry matches finishLevel.
+    /// Returns null when no entry matches finishLevel; the first match wins if several do.
     /// </summary>
     public LevelUnlockItem GetUnlockItem(string finishLevel)
     {
-        return levelUnlockItems.Where(levelUnlockItem => finishLevel == levelUnlockItem.finishedLevel).Single();
+        return levelUnlockItems.Where(levelUnlockItem => finishLevel == levelUnlockItem.finishedLevel).FirstOrDefault();
     }
 }
