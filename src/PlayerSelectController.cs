@@ -193,9 +193,7 @@ public class PlayerSelectController : BaseMenuController
 		labelName.text = characterInfos [index].preset.name;
 		Instantiate (particleHit, spawnPoint.transform.position + Vector3.down * 5.0f, Quaternion.Euler (90, 0, 0));
 		UpdateRatings (characterInfos [index]);
-		// Price uses _selectedIndex, not index; at startup these can differ because _selectedIndex
-		// is set after this coroutine starts.
-		UpdatePrice (characterInfos [_selectedIndex]);
+		UpdatePrice (characterInfos [index]);
 	
 		yield return new WaitForSeconds (1);
 

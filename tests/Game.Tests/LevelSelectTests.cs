@@ -83,7 +83,7 @@ public class LevelSelectTests
 
         string main = Session.Run("press Level Select", "wait 1", "press Cancel", "wait 1", "show");
 
-        Assert.Contains("Main Menu/Coins: 0", main);
+        Assert.Contains("Main Menu/Facebook/Label", main);
         Assert.DoesNotContain("Game Mode Panel", main);
     }
 

@@ -15,7 +15,7 @@ public class MenuTests
 
         string menu = Session.Run("wait 1.3", "show");
         Assert.Contains("[Menu]", menu);
-        Assert.Contains("Main Menu/Coins: 0", menu);
+        Assert.Contains("Coin Root/Coins: 0", menu);
         Assert.Contains("Main Menu/Facebook/Label: Sign in", menu);
     }
 
@@ -37,10 +37,10 @@ public class MenuTests
 
         string options = Session.Run("press Options", "wait 1", "show");
         Assert.Contains("Options Panel/Sound/Label: Sound", options);
-        Assert.DoesNotContain("Main Menu/Coins", options);
+        Assert.DoesNotContain("Main Menu/Facebook", options);
 
         string main = Session.Run("press Close", "wait 1", "show");
-        Assert.Contains("Main Menu/Coins: 0", main);
+        Assert.Contains("Coin Root/Coins: 0", main);
         Assert.DoesNotContain("Options Panel", main);
         Assert.DoesNotContain("Close/Label", main);
     }
