@@ -87,9 +87,7 @@ public class ConfirmPanel : StaticUI {
             
 		};
 		
-		// The button text is written to the choice panel's label while the confirm panel is the
-		// one shown.
-		panelChoice.Label.text = yes;
+		panelConfirm.Label.text = yes;
 	}
 		
 	/*

@@ -247,6 +247,7 @@ public class InAppStoreController : StaticUI
             }
             _storeItems.Clear();
         }
+        _itemOffset = 0;
 
         _menuController.CoinRoot.SetActive(true);
 

@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Google In-App Billing plugin: the inventory lists the asked SKUs with a price and no purchases; a purchase answers unpaid.
+// Stand-in for Prime31's Google In-App Billing plugin: the inventory lists the asked SKUs with a price and no purchases; a purchase answers unpaid unless a test's own call sets it to pay.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +33,23 @@ public class GoogleIABManager : MonoBehaviour
         if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(new List<GooglePurchase>(), skus);
     }
 
+    internal static void Purchased(Action<GooglePurchase> e, string sku)
+    {
+        if (e != null) e(new GooglePurchase { productId = sku, purchaseState = GooglePurchase.GooglePurchaseState.Purchased });
+    }
+
+    internal static void Bought(string sku) { Purchased(purchaseSucceededEvent, sku); }
+    internal static void Consumed(string sku) { Purchased(consumePurchaseSucceededEvent, sku); }
+    internal static void Clear()
+    {
+        queryInventorySucceededEvent = null;
+        queryInventoryFailedEvent = null;
+        purchaseSucceededEvent = null;
+        purchaseFailedEvent = null;
+        consumePurchaseSucceededEvent = null;
+        consumePurchaseFailedEvent = null;
+    }
+
     internal static void Failed(Action<string> e, string reason) { if (e != null) e(reason); }
     internal static void PurchaseFailed(string reason) { Failed(purchaseFailedEvent, reason); }
     internal static void ConsumeFailed(string reason) { Failed(consumePurchaseFailedEvent, reason); }
@@ -52,8 +69,25 @@ public class GoogleIAB
         GoogleIABManager.Inventory(skus.Select((s, i) => new GoogleSkuInfo { productId = s, price = string.Format("${0}.99", i), description = s }).ToList());
     }
 
-    /// <summary>Nothing is ever paid here.</summary>
-    public static void purchaseProduct(string sku) { GoogleIABManager.PurchaseFailed("Purchase not paid: " + sku); }
+    static bool paying;
+    static readonly HashSet<string> owned = new HashSet<string>();
 
-    public static void consumeProduct(string sku) { GoogleIABManager.ConsumeFailed("Item not owned: " + sku); }
+    static GoogleIAB() { EngineLoop.ResetHooks += () => { paying = false; owned.Clear(); GoogleIABManager.Clear(); }; }
+
+    /// <summary>For a test's own call only: purchases are paid until the engine is reset. No start or setting calls it.</summary>
+    public static void PayForTest() { paying = true; }
+
+    /// <summary>Unpaid: the failed event. Paid by a test: the product is owned until consumed.</summary>
+    public static void purchaseProduct(string sku)
+    {
+        if (!paying) { GoogleIABManager.PurchaseFailed("Purchase not paid: " + sku); return; }
+        owned.Add(sku);
+        GoogleIABManager.Bought(sku);
+    }
+
+    public static void consumeProduct(string sku)
+    {
+        if (owned.Remove(sku)) GoogleIABManager.Consumed(sku);
+        else GoogleIABManager.ConsumeFailed("Item not owned: " + sku);
+    }
 }

@@ -130,7 +130,9 @@ namespace UnityEngine
         {
             string name = pendingScene;
             pendingScene = null;
-            foreach (GameObject go in Live().Where(g => ReferenceEquals(g.transform.parent, null) && !g._keep)) DestroyNow(go);
+            // Objects kept by DontDestroyOnLoad or flagged DontSave outlive the load.
+            foreach (GameObject go in Live().Where(g => ReferenceEquals(g.transform.parent, null) && !g._keep
+                && g.hideFlags != HideFlags.DontSave && g.hideFlags != HideFlags.HideAndDontSave)) DestroyNow(go);
             Application.loadedLevelName = name;
             if (SceneBuilder != null) SceneBuilder(name);
         }

@@ -14,6 +14,9 @@ public static class Session
     public static void Start(bool keepPrefs = false)
     {
         EngineLoop.Reset();
+        // A new run of the app has no product details cached yet.
+        RemoveAdPurchase.removeAdSkuInfo = null;
+        DeathSecondLifePurchase.secondLifeSkuInfo = null;
         if (!keepPrefs)
         {
             EngineLoop.PrefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
