@@ -112,7 +112,7 @@ public class GameFlow : MonoBehaviour
         stat.numOfDeath += GameplayEventRecorder.Instance[GameplayEventRecorder.EventType.Killed];
         stat.numOfEnemyKilled += GameplayEventRecorder.Instance[GameplayEventRecorder.EventType.KillEnemy];
         stat.chestOpen += GameplayEventRecorder.Instance[GameplayEventRecorder.EventType.OpenChest];
-        stat.coinGet += GameplayEventRecorder.Instance[GameplayEventRecorder.EventType.GetCoin];
+        stat.coinGet += GameplayEventRecorder.Instance.SumInt(GameplayEventRecorder.EventType.GetCoin);
 	}
 
     public void UpdateStatistics(bool win)
@@ -153,7 +153,7 @@ public class GameFlow : MonoBehaviour
 		Time.timeScale = 1f;
 
 		// Show end message
-		var resultsCtx = new ResultsScreen.ResultsContext(won, gameTime, GameplayEventRecorder.Instance[GameplayEventRecorder.EventType.KillEnemy], GameplayEventRecorder.Instance[GameplayEventRecorder.EventType.GetCoin], _gameManager.ScoreTracker.Score, UserSession.Instance.GameState.coins);
+		var resultsCtx = new ResultsScreen.ResultsContext(won, gameTime, GameplayEventRecorder.Instance[GameplayEventRecorder.EventType.KillEnemy], GameplayEventRecorder.Instance.SumInt(GameplayEventRecorder.EventType.GetCoin), _gameManager.ScoreTracker.Score, UserSession.Instance.GameState.coins);
 		_gameManager.InGameHUD.uiEndMessage.ShowEndMessage(resultsCtx, () => 
 		{
 			if (won)

@@ -51,13 +51,11 @@ public class ResultsScreenStory : ResultsScreen
         if (GameParameters.Instance.outParameters.win)
         {
             string unlockLevelString = string.Empty;
-            // GetUnlockItem uses Single, so this throws unless exactly one unlock entry names the
-            // finished level.
             LevelUnlockOrder.LevelUnlockItem unlockLevel = unLockOrder.GetUnlockItem(LevelSelectController.lastLevelName);
 
             List<string> unlocked = UserSession.Instance.GameState.UnlockedLevels;
             // Levels already unlocked are skipped, so a replay never adds duplicates.
-            foreach (var item in unlockLevel.unlockLevels)
+            foreach (var item in unlockLevel == null ? new string[0] : unlockLevel.unlockLevels)
             {
                 if (!unlocked.Contains(item))
                 {
@@ -86,7 +84,7 @@ public class ResultsScreenStory : ResultsScreen
                     LevelUnlockOrder.LevelUnlockItem unlockLevel = unLockOrder.GetUnlockItem(LevelSelectController.lastLevelName);
                     // The next level is the first unlock entry whose name contains "story",
                     // case-insensitively; other unlocked levels are ignored here.
-                    nextLevel = unlockLevel.unlockLevels.Where(level => level.ToLower().Contains("story")).FirstOrDefault();
+                    nextLevel = unlockLevel == null ? null : unlockLevel.unlockLevels.Where(level => level.ToLower().Contains("story")).FirstOrDefault();
                     if (!string.IsNullOrEmpty(nextLevel))
                     {
                         // Storing the next level name here lets the next results screen look up
@@ -156,7 +154,7 @@ public class ResultsScreenStory : ResultsScreen
             LevelUnlockOrder.LevelUnlockItem unlockString = unLockOrder.GetUnlockItem(LevelSelectController.lastLevelName);
             // Uses the same rule as the main button's handler, so the label matches what a press
             // will do.
-            unlockLevel = unlockString.unlockLevels.Where(level => level.ToLower().Contains("story")).FirstOrDefault();
+            unlockLevel = unlockString == null ? null : unlockString.unlockLevels.Where(level => level.ToLower().Contains("story")).FirstOrDefault();
             if (!string.IsNullOrEmpty(unlockLevel))
             {
                 this.buttonMainLabel.text = this._gameManager.InGameHUD.menuText.nextText;

@@ -290,8 +290,8 @@ namespace UnityEngine
         {
             foreach (Rigidbody b in live.Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<Rigidbody>()).ToList())
             {
-                if (!b.useGravity || b.isKinematic || b.constraints == RigidbodyConstraints.FreezeAll) continue;
-                b.velocity += gravity * Time.deltaTime;
+                if (b.isKinematic || b.constraints == RigidbodyConstraints.FreezeAll) continue;
+                if (b.useGravity) b.velocity += gravity * Time.deltaTime;
                 b.transform.position += b.velocity * Time.deltaTime;
             }
             var cols = live.Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<Collider>()).Where(c => c.enabled).ToList();
@@ -378,10 +378,10 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices { get; set; }
+        public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector3[] normals { get; set; }
-        public Vector2[] uv { get; set; }
-        public int[] triangles { get; set; }
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public int[] triangles { get; set; } = new int[0];
         public Matrix4x4[] bindposes { get; set; }
         public BoneWeight[] boneWeights { get; set; }
         public int subMeshCount { get; set; }

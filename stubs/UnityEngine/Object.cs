@@ -58,7 +58,10 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go)) found.Add(go);
                 found.AddRange(go._components.Where(type.IsInstanceOfType));
             }
-            return found.ToArray();
+            // An array of the asked type, as Unity's, so that callers may cast it to T[].
+            var result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }

@@ -1,0 +1,101 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RoundTests
+{
+    /// <summary>Loads a level scene through the host's builder, as level select does, with the given upgrades and coins.</summary>
+    public static void StartLevel(string level, float extraLife = 0f, int coins = 0)
+    {
+        Session.Start();
+        UserSession.Instance.Load();
+        GameParameters.Instance.inParameters = new GameParameters.InParameters { extraLife = extraLife };
+        GameParameters.Instance.outParameters.win = false;
+        UserSession.Instance.GameState.coins = coins;
+        UserSession.Instance.Save();
+        LevelSelectController.lastLevelName = level;
+        Session.Run(() => { Application.LoadLevel(level); EngineLoop.Step(); });
+    }
+
+    static GameManager Manager { get { return (GameManager)Object.FindObjectOfType(typeof(GameManager)); } }
+
+    [Fact]
+    public void AStoryRoundWonByTimeShowsTheResultsAndSavesTheRecordAndUnlocks()
+    {
+        StartLevel("Story 1", extraLife: 100f);
+        Assert.Contains("Panel Blocker(Clone)/Loader/Label: Get Ready...", Session.Run("wait 0.2", "show"));
+        Assert.Contains("Start Message/Ready: Survive 30 seconds!", Session.Run("wait 1", "show"));
+
+        string results = Session.Run("wait 35", "show");
+
+        Assert.Contains("End Message/Win/Text: You win!", results);
+        Assert.Contains("Story Results/Results: Coins 0   Time 00:30", results);
+        Assert.Contains("Story Results/Next/Label: Next", results);
+        GameState state = UserSession.Instance.GameState;
+        Assert.Equal(30f, state.LevelRecords.Single(r => r.levelName == "Story 1").levelTime, 0);
+        Assert.Contains("Story 2", state.UnlockedLevels);
+        Assert.True(GameParameters.Instance.outParameters.win);
+        Assert.Contains("\"Story 2\"", PlayerPrefs.GetString("UserInfo.GameState"));
+
+        Session.Run("press Next", "wait 2");
+        Assert.Equal("Story 2", PreloaderController.sceneToLoad);
+        Assert.Equal("Story 2", LevelSelectController.lastLevelName);
+    }
+
+    [Fact]
+    public void ALostChaosRoundShowsTheLoseResultsAndSavesTheStatistics()
+    {
+        StartLevel("Chaos 1");
+        Session.Run("wait 3");
+        Player player = Manager.Player;
+
+        Session.Run(() => { for (int i = 0; i < 3; i++) { player.Damage(player.transform.position, 1f, Player.WeaponType.Bomb, 1f); Session.Run("wait 3.5"); } });
+        string results = Session.Run("wait 3", "show");
+
+        Assert.Contains("End Message/Lose/Text: You lose", results);
+        Assert.Contains("Chaos Results/Results: Coins 0   Time ", results);
+        Assert.DoesNotContain("Story Results", results);
+        GameState state = UserSession.Instance.GameState;
+        Assert.Equal(1, state.Statistics.numOfGame);
+        Assert.Equal(state.Statistics.score, state.TopScores.Single().score);
+        Assert.True(state.LevelRecords.Single(r => r.levelName == "Chaos 1").maxScore > 0);
+        Assert.False(GameParameters.Instance.outParameters.win);
+        Assert.Equal(1, state.ratingTime);
+
+        Assert.Contains("showInterstitial finishChaosLevel", Session.Run("press Menu", "wait 3"));
+        Assert.Equal("Menu", PreloaderController.sceneToLoad);
+    }
+
+    [Fact]
+    public void TheStoryTimerCountsDownTheChaosTimerUpAndTimeScoresTenASecond()
+    {
+        StartLevel("Story 1", extraLife: 100f);
+        Session.Run("wait 3");
+        float start = Manager.GameFlow.gameTime;
+        int score = Manager.ScoreTracker.Score;
+        string story = Session.Run("wait 10", "show");
+        Assert.Contains("Top/Timer: " + GameUtil.FormatTime(30f - Manager.GameFlow.gameTime), story);
+        Assert.InRange(Manager.ScoreTracker.Score - score, 99, 101);
+        Assert.Equal(10f, Manager.GameFlow.gameTime - start, 1);
+
+        StartLevel("Chaos 2", extraLife: 100f);
+        string chaos = Session.Run("wait 12", "show");
+        Assert.True(Manager.GameFlow.gameTime > 8f);
+        Assert.Contains("Top/Timer: " + GameUtil.FormatTime(Manager.GameFlow.gameTime), chaos);
+    }
+
+    [Fact]
+    public void TheCoinsOfARoundCountEachCoinNotEachDrop()
+    {
+        StartLevel("Chaos 1", extraLife: 100f);
+        Session.Run("wait 3");
+        Manager.SpawnCoins(2, Vector3.zero, Coin.CoinSpawnMethod.SeekPlayer);
+        Manager.SpawnCoins(2, Vector3.zero, Coin.CoinSpawnMethod.SeekPlayer);
+
+        Session.Run(() => Manager.GameFlow.StateMachine.Fire(GameFlow.Trigger.FinishLose));
+        string results = Session.Run("wait 3", "show");
+
+        Assert.Contains("Chaos Results/Results: Coins 4 ", results);
+        Assert.Equal(4, UserSession.Instance.GameState.Statistics.coinGet);
+    }
+}
