@@ -4,25 +4,12 @@ using Xunit;
 
 public class RoundTests
 {
-    /// <summary>Loads a level scene through the host's builder, as level select does, with the given upgrades and coins.</summary>
-    public static void StartLevel(string level, float extraLife = 0f, int coins = 0)
-    {
-        Session.Start();
-        UserSession.Instance.Load();
-        GameParameters.Instance.inParameters = new GameParameters.InParameters { extraLife = extraLife };
-        GameParameters.Instance.outParameters.win = false;
-        UserSession.Instance.GameState.coins = coins;
-        UserSession.Instance.Save();
-        LevelSelectController.lastLevelName = level;
-        Session.Run(() => { Application.LoadLevel(level); EngineLoop.Step(); });
-    }
-
     static GameManager Manager { get { return (GameManager)Object.FindObjectOfType(typeof(GameManager)); } }
 
     [Fact]
     public void AStoryRoundWonByTimeShowsTheResultsAndSavesTheRecordAndUnlocks()
     {
-        StartLevel("Story 1", extraLife: 100f);
+        Session.StartLevel("Story 1", extraLife: 100f);
         Assert.Contains("Panel Blocker(Clone)/Loader/Label: Get Ready...", Session.Run("wait 0.2", "show"));
         Assert.Contains("Start Message/Ready: Survive 30 seconds!", Session.Run("wait 1", "show"));
 
@@ -45,7 +32,7 @@ public class RoundTests
     [Fact]
     public void ALostChaosRoundShowsTheLoseResultsAndSavesTheStatistics()
     {
-        StartLevel("Chaos 1");
+        Session.StartLevel("Chaos 1");
         Session.Run("wait 3");
         Player player = Manager.Player;
 
@@ -69,7 +56,7 @@ public class RoundTests
     [Fact]
     public void TheStoryTimerCountsDownTheChaosTimerUpAndTimeScoresTenASecond()
     {
-        StartLevel("Story 1", extraLife: 100f);
+        Session.StartLevel("Story 1", extraLife: 100f);
         Session.Run("wait 3");
         float start = Manager.GameFlow.gameTime;
         int score = Manager.ScoreTracker.Score;
@@ -78,7 +65,7 @@ public class RoundTests
         Assert.InRange(Manager.ScoreTracker.Score - score, 99, 101);
         Assert.Equal(10f, Manager.GameFlow.gameTime - start, 1);
 
-        StartLevel("Chaos 2", extraLife: 100f);
+        Session.StartLevel("Chaos 2", extraLife: 100f);
         string chaos = Session.Run("wait 12", "show");
         Assert.True(Manager.GameFlow.gameTime > 8f);
         Assert.Contains("Top/Timer: " + GameUtil.FormatTime(Manager.GameFlow.gameTime), chaos);
@@ -87,7 +74,7 @@ public class RoundTests
     [Fact]
     public void TheCoinsOfARoundCountEachCoinNotEachDrop()
     {
-        StartLevel("Chaos 1", extraLife: 100f);
+        Session.StartLevel("Chaos 1", extraLife: 100f);
         Session.Run("wait 3");
         Manager.SpawnCoins(2, Vector3.zero, Coin.CoinSpawnMethod.SeekPlayer);
         Manager.SpawnCoins(2, Vector3.zero, Coin.CoinSpawnMethod.SeekPlayer);

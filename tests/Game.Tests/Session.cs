@@ -50,4 +50,17 @@ public static class Session
         }
         return output.ToString();
     }
+
+    /// <summary>Loads a level scene through the host's builder, as level select does, with the given upgrades and coins.</summary>
+    public static void StartLevel(string level, float extraLife = 0f, int coins = 0)
+    {
+        Session.Start();
+        UserSession.Instance.Load();
+        GameParameters.Instance.inParameters = new GameParameters.InParameters { extraLife = extraLife };
+        GameParameters.Instance.outParameters.win = false;
+        UserSession.Instance.GameState.coins = coins;
+        UserSession.Instance.Save();
+        LevelSelectController.lastLevelName = level;
+        Session.Run(() => { Application.LoadLevel(level); EngineLoop.Step(); });
+    }
 }

@@ -1,0 +1,244 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Event = GameplayEventRecorder.EventType;
+
+public class PlayerTests
+{
+    static GameManager Manager { get { return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager)); } }
+
+    static Player StartRound(float extraLife = 100f)
+    {
+        Session.StartLevel("Story 1", extraLife);
+        Session.Run("wait 3.5");
+        return Manager.Player;
+    }
+
+    static Enemy WaitForVisibleEnemy()
+    {
+        for (int i = 0; i < 40 && !Manager.Enemies.Any(e => e.IsVisible); i++) Session.Run("wait 0.25");
+        return Manager.Enemies.First(e => e.IsVisible);
+    }
+
+    static double Progress(string achievement)
+    {
+        Achievements.AchievementProgress progress = Achievements.Instance[achievement];
+        return progress == null ? 0 : progress.progress;
+    }
+
+    /// <summary>No enemy spawns or throws from here on, so that only the test's moves and shurikens count.</summary>
+    static void Calm()
+    {
+        Manager.MaxEnemyNum = 0;
+        foreach (Enemy enemy in Manager.Enemies.ToArray()) enemy.DestroyEnemy(false);
+        Manager.ClearShurikens();
+    }
+
+    /// <summary>A host swipe from the player towards a point of the world, as the player's finger would go.</summary>
+    static void SwipeTowards(Vector3 world)
+    {
+        Vector3 from = Camera.main.WorldToScreenPoint(Manager.Player.transform.position);
+        Vector3 direction = (Camera.main.WorldToScreenPoint(world) - from).normalized * 300f;
+        Session.Run(string.Format("swipe {0} {1} {2} {3}", from.x, from.y, from.x + direction.x, from.y + direction.y));
+    }
+
+    [Fact]
+    public void ASwipeAtAnEnemyKillsItForScoreCoinsAndAchievementProgress()
+    {
+        Player player = StartRound();
+        Enemy enemy = WaitForVisibleEnemy();
+        int coins = UserSession.Instance.GameState.coins;
+        int score = Manager.ScoreTracker.Score;
+        double kills = Progress("KN");
+
+        SwipeTowards(enemy.cachedTransform.position + Vector3.up * 1.5f);
+        Session.Run("wait 2");
+
+        Assert.True(enemy == null);
+        Assert.Equal(1, GameplayEventRecorder.Instance[Event.KillEnemy]);
+        Assert.Equal(1, GameplayEventRecorder.Instance[Event.FireShuriken]);
+        Assert.True(UserSession.Instance.GameState.coins > coins);
+        Assert.Equal(kills + 1, Progress("KN"));
+        Assert.True(Manager.ScoreTracker.Score - score >= 100 + 20);
+    }
+
+    [Fact]
+    public void ATapAboveJumpsTwiceAtMostAndADoubleTapBelowDodges()
+    {
+        Player player = StartRound();
+        Calm();
+
+        Session.Run("tap 480 500", "wait 0.05");
+        Assert.True(player.StateMachine.IsInState(Player.State.Jumping));
+        Assert.True(player.transform.position.y > -5f);
+        Session.Run("wait 3", "tap 480 500", "wait 3", "tap 480 500", "wait 6");
+        Assert.Equal(2, GameplayEventRecorder.Instance[Event.PerformJump]);
+        Assert.Equal(-5f, player.transform.position.y, 3);
+
+        float x = player.transform.position.x;
+        Session.Run("tap 200 100", "tap 200 100", "wait 0.05");
+        Assert.True(player.StateMachine.IsInState(Player.State.Dodging));
+        Session.Run("wait 2");
+        Assert.Equal(1, GameplayEventRecorder.Instance[Event.Strafe]);
+        Assert.Equal(1, GameplayEventRecorder.Instance[Event.Dodge]);
+        Assert.NotEqual(x, player.transform.position.x);
+        Assert.True(player.StateMachine.IsInState(Player.State.Idle));
+    }
+
+    [Fact]
+    public void TheJumpUpgradeAllowsAThirdJump()
+    {
+        Session.StartLevel("Story 1", 100f);
+        GameParameters.Instance.inParameters.extraJump = 1;
+        UserSession.Instance.Save();
+        Session.Run("wait 3.5");
+        Calm();
+        Session.Run("tap 480 500", "wait 3", "tap 480 500", "wait 3", "tap 480 500", "wait 0.1");
+
+        Assert.Equal(3, GameplayEventRecorder.Instance[Event.PerformJump]);
+    }
+
+    [Fact]
+    public void AnEnemyShurikenCostsALifeBlockMakesThePlayerInvincibleAndTheLastOneKills()
+    {
+        Player player = StartRound(extraLife: 0f);
+        WaitForVisibleEnemy();
+        Calm();
+        Func<int> blocks = () => Manager.InGameHUD.uiLifeBlock.lifeBlocks.Count(b => b.enabled);
+        Action hit = () =>
+        {
+            var shuriken = (Shuriken)UnityEngine.Object.Instantiate(Manager.AoMgr.GetEnemyShurikenPrefab(Shuriken.ShurikenType.Normal), player.transform.position + Vector3.up + Vector3.back, Quaternion.identity);
+            shuriken.Init(Manager, 0);
+            shuriken.rigidbody.velocity = Vector3.forward * 100f;
+        };
+        Assert.Equal(3, blocks());
+
+        Session.Run(() => hit());
+        Session.Run("wait 0.1");
+        Assert.Equal(2f, player.currentLife);
+        Assert.Equal(2, blocks());
+        Assert.True(player.invincible);
+        Session.Run(() => hit());
+        Session.Run("wait 0.1");
+        Assert.Equal(2f, player.currentLife);
+
+        Session.Run("wait 3.5");
+        Assert.False(player.invincible);
+        Session.Run(() => hit());
+        Session.Run("wait 3.5");
+        Session.Run(() => hit());
+        Session.Run("wait 0.1");
+        Assert.Equal(0f, player.currentLife);
+        Assert.True(player.StateMachine.IsInState(Player.State.Disabled));
+        Assert.Contains("End Message/Lose/Text: You lose", Session.Run("wait 3", "show"));
+    }
+
+    [Fact]
+    public void ShurikensPassingCloseByGiveDodgeScoreAndBulletTime()
+    {
+        Player player = StartRound();
+        WaitForVisibleEnemy();
+        Calm();
+        double evaded = Progress("EV"), bulletTimes = Progress("TB");
+        int score = Manager.ScoreTracker.Score;
+
+        Session.Run(() =>
+        {
+            foreach (float x in new[] { -2f, 2f, 2.5f })
+            {
+                var shuriken = (Shuriken)UnityEngine.Object.Instantiate(Manager.AoMgr.GetEnemyShurikenPrefab(Shuriken.ShurikenType.Normal), player.transform.position + new Vector3(x, 1f, -6f), Quaternion.identity);
+                shuriken.Init(Manager, 0);
+                shuriken.rigidbody.velocity = Vector3.forward * 6f;
+            }
+        });
+        Session.Run("wait 1");
+        Assert.True(Time.timeScale < 1f);
+        Session.Run("wait 4");
+
+        Assert.Equal(3f, player.currentLife - 100f);
+        Assert.Equal(evaded + 3, Progress("EV"));
+        Assert.Equal(bulletTimes + 1, Progress("TB"));
+        Assert.True(Manager.ScoreTracker.Score - score >= 3 * 20);
+    }
+
+    [Fact]
+    public void RamenThrownByAnEnemyHealsThePlayer()
+    {
+        Player player = StartRound(extraLife: 0f);
+        Enemy enemy = WaitForVisibleEnemy();
+        player.currentLife = 1f;
+
+        enemy.ThrowRamen();
+        for (int i = 0; i < 40 && GameplayEventRecorder.Instance[Event.EnemyThrowRamen] == 0; i++) Session.Run("wait 0.1");
+        Calm();
+        for (int i = 0; i < 80 && GameplayEventRecorder.Instance[Event.GainHealth] == 0; i++) Session.Run("wait 0.25");
+
+        Assert.Equal(1, GameplayEventRecorder.Instance[Event.EnemyThrowRamen]);
+        Assert.True(player.currentLife >= 2f);
+    }
+
+    [Fact]
+    public void ASwipeDownWithAFullGaugeKillsEveryEnemyAndLeavesThePlayerInvincible()
+    {
+        Player player = StartRound();
+        WaitForVisibleEnemy();
+        int enemies = Manager.Enemies.Count;
+        player.SuperMoveGauge = 1f;
+
+        Session.Run("swipe 480 500 480 150", "wait 0.1");
+        Assert.True(player.StateMachine.IsInState(Player.State.Special));
+        Assert.Equal(0, Manager.camera.cullingMask);
+        Session.Run("wait 2");
+
+        Assert.Equal(enemies, GameplayEventRecorder.Instance[Event.KillEnemy]);
+        Assert.NotEqual(0, Manager.camera.cullingMask);
+        Assert.True(player.invincible);
+        Assert.Equal(0f, player.SuperMoveGauge, 1);
+    }
+
+    [Fact]
+    public void TheComboMultiplierRisesWithItsLevelsAndStopsAtTheLast()
+    {
+        StartRound();
+        ScoreCombo combo = Manager.ScoreCombo;
+
+        combo.AddComboGauge(4);
+        Assert.Equal(1, combo.Multipler.bonusMultiplier);
+        combo.AddComboGauge(1);
+        Assert.Equal(2, combo.Multipler.bonusMultiplier);
+        combo.AddComboGauge(100);
+        Assert.Equal(4, combo.Multipler.bonusMultiplier);
+        combo.AddComboGauge(100);
+        Assert.Equal(2, combo.CurrentLevel);
+        combo.ResetCombo();
+        Assert.Equal(1, combo.Multipler.bonusMultiplier);
+    }
+
+    [Fact]
+    public void InputTellsTapsDoubleTapsAndSwipesApartByDistanceAndTime()
+    {
+        Session.Start();
+        EngineLoop.Run(1f);
+        var input = new InputManager();
+        string seen = "";
+        Action<Vector2, TouchPhase> touch = (pos, phase) =>
+        {
+            EngineLoop.Touch(pos, phase);
+            input.UpdateTouchControls(s => seen += "swipe ", t => seen += t.isDoubleTap ? "double " : "tap ");
+            EngineLoop.Step();
+        };
+
+        touch(new Vector2(100, 100), TouchPhase.Began);
+        touch(new Vector2(120, 100), TouchPhase.Ended);
+        touch(new Vector2(100, 100), TouchPhase.Began);
+        touch(new Vector2(100, 100), TouchPhase.Ended);
+        EngineLoop.Run(1f);
+        touch(new Vector2(100, 100), TouchPhase.Began);
+        touch(new Vector2(100, 100), TouchPhase.Ended);
+        touch(new Vector2(100, 100), TouchPhase.Began);
+        touch(new Vector2(100, 160), TouchPhase.Ended);
+
+        Assert.Equal("tap double tap swipe ", seen);
+    }
+}
