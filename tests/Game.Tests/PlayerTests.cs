@@ -100,6 +100,21 @@ public class PlayerTests
     }
 
     [Fact]
+    public void TheSelectedCharactersPresetApplies()
+    {
+        Session.StartLevel("Story 1");
+        GameParameters.Instance.inParameters.selectedPlayer = 3;
+        UserSession.Instance.Save();
+        Session.Run("wait 3.5");
+        Player player = Manager.Player;
+
+        Assert.Equal(5f, player.maxLife);
+        Assert.True(player.robot);
+        Assert.Equal(0.1f / 1.2f, player.fireRate, 4);
+        Assert.NotNull(GameObject.Find("Robo(Clone)"));
+    }
+
+    [Fact]
     public void AnEnemyShurikenCostsALifeBlockMakesThePlayerInvincibleAndTheLastOneKills()
     {
         Player player = StartRound(extraLife: 0f);
