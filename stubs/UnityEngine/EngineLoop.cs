@@ -290,6 +290,12 @@ namespace UnityEngine
         /// <summary>A touch for the next frame (also the mouse button and position).</summary>
         public static void Touch(Vector2 position, TouchPhase phase) { Input.SetTouch(position, phase); }
 
+        /// <summary>The app goes to the background (true) or comes back: OnApplicationPause to every active object.</summary>
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (GameObject go in Live().Where(g => g.activeInHierarchy)) go.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
+        }
+
         /// <summary>A key held for the next frame.</summary>
         public static void Key(KeyCode key) { Input.keys.Add(key); }
     }
