@@ -26,6 +26,9 @@ public static class Program
         EngineLoop.SceneBuilder = Scenes.Build;
         EngineLoop.SceneOrder = Scenes.Order;
         EngineLoop.PackageName = AppInfo.BundleIdentifier;
+        // The Play Games console's achievements for this app: each one's id, with steps when it counts up.
+        foreach (AchievementsSettings.Achievement achievement in ((AchievementsSettings)Resources.Load("AchievementsSettings")).achievements)
+            PlayGameServices.AddAchievement(achievement.identify, achievement.totalProgress > 1 ? (int)achievement.totalProgress : 0);
         Application.LoadLevel(0);
         // The load happens at the end of a frame; the scene then runs its first frame.
         EngineLoop.Step();

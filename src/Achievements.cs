@@ -234,9 +234,12 @@ public class Achievements
                 return;
             }
             AchievementProgress allachievementprogress = this[allachievement.name];
-            // The combined achievement is only awarded if it already has a progress entry; without
-            // one it is never granted here.
-            if (allachievementprogress != null && !allachievementprogress.achieved)
+            if (allachievementprogress == null)
+            {
+                allachievementprogress = new AchievementProgress(allachievement.name);
+                _achievementsProgress.Add(allachievementprogress);
+            }
+            if (!allachievementprogress.achieved)
             {
                 allachievementprogress.progress = allachievement.totalProgress;
                 allachievementprogress.achieved = true;

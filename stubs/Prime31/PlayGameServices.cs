@@ -55,6 +55,8 @@ public class PlayGameServices
     static readonly Dictionary<string, GPGAchievementMetadata> achievements = new Dictionary<string, GPGAchievementMetadata>();
     static bool signedIn;
 
+    static PlayGameServices() { EngineLoop.ResetHooks += () => { best.Clear(); achievements.Clear(); signedIn = false; }; }
+
     public static void authenticate()
     {
         signedIn = true;
@@ -88,6 +90,12 @@ public class PlayGameServices
         GPGAchievementMetadata a;
         if (!achievements.TryGetValue(id, out a)) achievements[id] = a = new GPGAchievementMetadata { achievementId = id, name = id, numberOfSteps = 1 };
         return a;
+    }
+
+    /// <summary>The console's side, set by the host: an achievement of the app, counted in steps when it has more than one.</summary>
+    public static void AddAchievement(string achievementId, int steps)
+    {
+        if (!achievements.ContainsKey(achievementId)) achievements[achievementId] = new GPGAchievementMetadata { achievementId = achievementId, name = achievementId, numberOfSteps = steps };
     }
 
     public static List<GPGAchievementMetadata> getAllAchievementMetadata() { return achievements.Values.ToList(); }

@@ -14,9 +14,10 @@ public static class Session
     public static void Start(bool keepPrefs = false)
     {
         EngineLoop.Reset();
-        // A new run of the app has no product details cached yet.
+        // A new run of the app has no product details cached and no achievement progress loaded yet.
         RemoveAdPurchase.removeAdSkuInfo = null;
         DeathSecondLifePurchase.secondLifeSkuInfo = null;
+        Achievements.Instance.AchievementsProgress = new System.Collections.Generic.List<Achievements.AchievementProgress>();
         if (!keepPrefs)
         {
             EngineLoop.PrefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
