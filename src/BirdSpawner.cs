@@ -34,7 +34,7 @@ public class BirdSpawner : GameManagable {
 	/// Starts half a screen width off the left edge so the bird enters from outside the view.
 	/// </summary>
 	private Vector3 LeftPos { get { return _gameManager.camera.ScreenToWorldPoint (new Vector3 (-Screen.width * 0.5f, RelativeHeight, zPos)); }}
-	private Vector3 RightPos { get { return _gameManager.camera.ScreenToWorldPoint (new Vector3 (Screen.width + 1.5f, RelativeHeight, zPos)); }}
+	private Vector3 RightPos { get { return _gameManager.camera.ScreenToWorldPoint (new Vector3 (Screen.width * 1.5f, RelativeHeight, zPos)); }}
 	
 	
 	public override void ProcessEventTimeline (LevelDefinition.LevelParameters parameters, float timeMultiplier)

@@ -55,7 +55,7 @@ public abstract class BonusItem : MonoBehaviour {
 
         OnStopBonus();
         // effect ended and not yet destroyed - destroy now
-        if (effectLength > 1) {
+        if (effectLength >= 1) {
             Object.Destroy(gameObject);
         }
     }

@@ -89,7 +89,7 @@ public class TreasureChest : MonoBehaviour
 			_onDestroy(this, self);
 		}
 
-		Destroy(gameObject);
+		Object.Destroy(gameObject);
 	}
 
 	private void OnTriggerEnter(Collider collider)
@@ -194,8 +194,6 @@ public class TreasureChest : MonoBehaviour
 				GameUtil.MoveYAxis(trans, _floorHeight);
 				_gameManager.ParticleManager.CreateEffect(ParticleManager.ParticleType.HittingTreasureChest, transform.position, Quaternion.identity);
 			
-				// Starts a new LifeTime on every bounce, so several timers can run at once.
-				StartCoroutine(LifeTime());
 				// Once a rebound is slower than 5 units per second the chest settles.
 				if (currentGravity > -5)
 				{
@@ -206,6 +204,7 @@ public class TreasureChest : MonoBehaviour
 			yield return null;
 		}
 		_hasLanded = true;
+		StartCoroutine(LifeTime());
 		collider.enabled = true;
 	}
 }

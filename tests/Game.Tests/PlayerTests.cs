@@ -6,7 +6,7 @@ using Event = GameplayEventRecorder.EventType;
 
 public class PlayerTests
 {
-    static GameManager Manager { get { return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager)); } }
+    static GameManager Manager { get { return Session.Manager; } }
 
     static Player StartRound(float extraLife = 100f)
     {
@@ -25,14 +25,6 @@ public class PlayerTests
     {
         Achievements.AchievementProgress progress = Achievements.Instance[achievement];
         return progress == null ? 0 : progress.progress;
-    }
-
-    /// <summary>No enemy spawns or throws from here on, so that only the test's moves and shurikens count.</summary>
-    static void Calm()
-    {
-        Manager.MaxEnemyNum = 0;
-        foreach (Enemy enemy in Manager.Enemies.ToArray()) enemy.DestroyEnemy(false);
-        Manager.ClearShurikens();
     }
 
     /// <summary>A host swipe from the player towards a point of the world, as the player's finger would go.</summary>
@@ -67,7 +59,7 @@ public class PlayerTests
     public void ATapAboveJumpsTwiceAtMostAndADoubleTapBelowDodges()
     {
         Player player = StartRound();
-        Calm();
+        Session.Calm();
 
         Session.Run("tap 480 500", "wait 0.05");
         Assert.True(player.StateMachine.IsInState(Player.State.Jumping));
@@ -93,7 +85,7 @@ public class PlayerTests
         GameParameters.Instance.inParameters.extraJump = 1;
         UserSession.Instance.Save();
         Session.Run("wait 3.5");
-        Calm();
+        Session.Calm();
         Session.Run("tap 480 500", "wait 3", "tap 480 500", "wait 3", "tap 480 500", "wait 0.1");
 
         Assert.Equal(3, GameplayEventRecorder.Instance[Event.PerformJump]);
@@ -119,7 +111,7 @@ public class PlayerTests
     {
         Player player = StartRound(extraLife: 0f);
         WaitForVisibleEnemy();
-        Calm();
+        Session.Calm();
         Func<int> blocks = () => Manager.InGameHUD.uiLifeBlock.lifeBlocks.Count(b => b.enabled);
         Action hit = () =>
         {
@@ -154,7 +146,7 @@ public class PlayerTests
     {
         Player player = StartRound();
         WaitForVisibleEnemy();
-        Calm();
+        Session.Calm();
         double evaded = Progress("EV"), bulletTimes = Progress("TB");
         int score = Manager.ScoreTracker.Score;
 
@@ -186,7 +178,7 @@ public class PlayerTests
 
         enemy.ThrowRamen();
         for (int i = 0; i < 40 && GameplayEventRecorder.Instance[Event.EnemyThrowRamen] == 0; i++) Session.Run("wait 0.1");
-        Calm();
+        Session.Calm();
         for (int i = 0; i < 80 && GameplayEventRecorder.Instance[Event.GainHealth] == 0; i++) Session.Run("wait 0.25");
 
         Assert.Equal(1, GameplayEventRecorder.Instance[Event.EnemyThrowRamen]);

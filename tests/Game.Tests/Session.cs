@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -63,5 +64,15 @@ public static class Session
         UserSession.Instance.Save();
         LevelSelectController.lastLevelName = level;
         Session.Run(() => { Application.LoadLevel(level); EngineLoop.Step(); });
+    }
+
+    public static GameManager Manager { get { return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager)); } }
+
+    /// <summary>No enemy spawns or throws from here on, so that only what a test does reaches the player.</summary>
+    public static void Calm()
+    {
+        Manager.MaxEnemyNum = 0;
+        foreach (Enemy enemy in Manager.Enemies.ToArray()) enemy.DestroyEnemy(false);
+        Manager.ClearShurikens();
     }
 }
