@@ -161,7 +161,8 @@ public class Player : MonoBehaviour {
 
     public void QueueSwipe(Vector2 start, Vector2 end) {
         Vector2 delta = end - start;
-        queuedSwipe.Enqueue(new InputManager.SwipeInfo() { delta = delta, start = start, end = end, startTime = Time.realtimeSinceStartup });
+        // startTime carries the swipe's duration, as InputManager fills it; a queued swipe counts as a quick one.
+        queuedSwipe.Enqueue(new InputManager.SwipeInfo() { delta = delta, start = start, end = end, startTime = 0.2f });
     }
 
     public float SuperMoveGauge {

@@ -146,6 +146,16 @@ namespace UnityEngine
             foreach (var d in due) DestroyNow(d.Key);
         }
 
+        /// <summary>From the top down: a child that its parent's OnDestroy moves elsewhere outlives the parent.</summary>
+        static void DestroyTree(GameObject go, bool template)
+        {
+            foreach (Component c in go._components.ToArray()) if (!template) c.OnDestroyed();
+            foreach (Component c in go._components) c._destroyed = true;
+            go._destroyed = true;
+            objects.Remove(go);
+            foreach (Transform child in go.transform._children.ToArray()) DestroyTree(child.gameObject, template);
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj._destroyed) return;
@@ -153,15 +163,8 @@ namespace UnityEngine
             Component comp = obj as Component;
             if (go != null)
             {
-                foreach (Transform t in go.transform.Subtree().Reverse().ToArray())
-                {
-                    foreach (Component c in t.gameObject._components.ToArray()) if (!go._template) c.OnDestroyed();
-                    foreach (Component c in t.gameObject._components) c._destroyed = true;
-                    t.gameObject._destroyed = true;
-                }
+                DestroyTree(go, go._template);
                 go.transform.SetParent(null);
-                objects.Remove(go);
-                foreach (Transform t in go.transform.Subtree()) objects.Remove(t.gameObject);
             }
             else if (comp != null)
             {

@@ -27,14 +27,6 @@ public class PlayerTests
         return progress == null ? 0 : progress.progress;
     }
 
-    /// <summary>A host swipe from the player towards a point of the world, as the player's finger would go.</summary>
-    static void SwipeTowards(Vector3 world)
-    {
-        Vector3 from = Camera.main.WorldToScreenPoint(Manager.Player.transform.position);
-        Vector3 direction = (Camera.main.WorldToScreenPoint(world) - from).normalized * 300f;
-        Session.Run(string.Format("swipe {0} {1} {2} {3}", from.x, from.y, from.x + direction.x, from.y + direction.y));
-    }
-
     [Fact]
     public void ASwipeAtAnEnemyKillsItForScoreCoinsAndAchievementProgress()
     {
@@ -44,7 +36,7 @@ public class PlayerTests
         int score = Manager.ScoreTracker.Score;
         double kills = Progress("KN");
 
-        SwipeTowards(enemy.cachedTransform.position + Vector3.up * 1.5f);
+        Session.SwipeTowards(enemy.cachedTransform.position + Vector3.up * 1.5f);
         Session.Run("wait 2");
 
         Assert.True(enemy == null);

@@ -75,4 +75,12 @@ public static class Session
         foreach (Enemy enemy in Manager.Enemies.ToArray()) enemy.DestroyEnemy(false);
         Manager.ClearShurikens();
     }
+
+    /// <summary>A host swipe from the player towards a point of the world, as the player's finger would go.</summary>
+    public static string SwipeTowards(Vector3 world)
+    {
+        Vector3 from = Camera.main.WorldToScreenPoint(Manager.Player.transform.position);
+        Vector3 direction = (Camera.main.WorldToScreenPoint(world) - from).normalized * 300f;
+        return Run(string.Format("swipe {0} {1} {2} {3}", from.x, from.y, from.x + direction.x, from.y + direction.y));
+    }
 }
