@@ -175,8 +175,7 @@ public class FacebookFacade {
 		GetPermissions((currentPerm) => {
 			if(currentPerm != null) {				
 				// Write access requires both permission keys to be present.
-				bool foundWrite = currentPerm.ContainsKey("publish_actions") &&
-						currentPerm.ContainsKey("publish_stream");
+				bool foundWrite = currentPerm.ContainsKey("publish_actions");
 				
 				bool foundRead = currentPerm.ContainsKey("user_games_activity") || 
 							currentPerm.ContainsKey("basic_info");

@@ -26,6 +26,17 @@ public class FB
     const string userId = "1000";
     const string userName = "Player";
 
+    static readonly Dictionary<string, string> friends = new Dictionary<string, string>();
+
+    static FB() { EngineLoop.ResetHooks += () => { IsLoggedIn = false; permissions.Clear(); scores.Clear(); friends.Clear(); }; }
+
+    /// <summary>For a test's own call: a friend of the player who plays the game, with a score.</summary>
+    public static void AddFriend(string id, string name, long score)
+    {
+        friends[id] = name;
+        scores[id] = score;
+    }
+
     public static string AppId { get { return "app"; } }
     public static bool IsLoggedIn { get; private set; }
 
@@ -37,7 +48,6 @@ public class FB
         IsLoggedIn = true;
         permissions.Add("basic_info");
         foreach (string p in scope.Split(',').Where(p => p.Length > 0)) permissions.Add(p);
-        if (scope.Contains("publish_actions")) permissions.Add("publish_stream");
         if (callback != null) callback(new FBResult(Json.Serialize(new Dictionary<string, object> { { "user_id", userId } }), null));
     }
 
@@ -68,7 +78,7 @@ public class FB
                 { "body", Answer((string)b["relative_url"], ((string)b["method"]).ToUpper() == "POST" ? HttpMethod.POST : HttpMethod.GET, new Dictionary<string, string>()) } }).ToList());
         }
         var scoreList = scores.OrderByDescending(s => s.Value).Select(s => (object)new Dictionary<string, object> {
-            { "user", s.Key == userId ? User() : new Dictionary<string, object> { { "id", s.Key }, { "name", "Friend " + s.Key } } },
+            { "user", s.Key == userId ? User() : new Dictionary<string, object> { { "id", s.Key }, { "name", friends[s.Key] } } },
             { "score", s.Value },
             { "application", new Dictionary<string, object> { { "id", AppId } } } }).ToList();
         switch (path)
