@@ -102,7 +102,8 @@ public static class Program
                 .ElementAtOrDefault(n - 1);
         if (go == null || go.collider == null || !go.collider.enabled)
         {
-            output.WriteLine("nothing to press: " + name);
+            // Else a button of the immediate GUI with that text.
+            if (go != null || !EngineLoop.PressGui(name)) output.WriteLine("nothing to press: " + name);
             return;
         }
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -118,6 +119,8 @@ public static class Program
         output.WriteLine("[" + Application.loadedLevelName + "]");
         foreach (UILabel label in Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>().Where(l => l.enabled))
             output.WriteLine(Path(label.transform) + ": " + label.text);
+        foreach (string text in EngineLoop.GuiText)
+            output.WriteLine("GUI: " + text);
     }
 
     static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }

@@ -91,6 +91,20 @@ public class GameAnalyzer : MonoBehaviour {
     private Rect windowRect = new Rect(margin, margin, Screen.width - (margin*2), Screen.height - (margin*2));
 	private bool _active = false;
 
+	void Start()
+	{
+		_gameManager = FindObjectOfType(typeof(GameManager)) as GameManager;
+		_analyzeData = new AnalyzeData();
+		_historyAnalyzeData = new AnalyzeData();
+		activeButton.OnReleased = () => { _active = !_active; };
+		StartCoroutine(FetchRoutine());
+	}
+
+	void OnGUI()
+	{
+		if (_active) windowRect = GUI.Window(0, windowRect, DisplayWindow, "Game Analyzer");
+	}
+
 	protected void Fetch()
 	{
 

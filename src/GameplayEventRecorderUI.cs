@@ -92,7 +92,7 @@ public class GameplayEventRecorderUI : MonoBehaviour
 			//render header
 			for (int i = 0; i < 6; i++) {
 				Rect rectTime = new Rect(i / 6.0f * width,0,70,50);
-				GUI.Label(rectTime,(i*10f).ToString(".2f"));
+				GUI.Label(rectTime,(i*10f).ToString("0"));
 			}
 			
 			posY += 50;

@@ -86,6 +86,9 @@ namespace UnityEngine
             Send(behaviours, "FixedUpdate");
             Physics.Step(Live());
             Send(behaviours, "Update");
+            GUI.shown.Clear();
+            Send(behaviours, "OnGUI");
+            GUI.pressed = null;
             RunInvokes();
             RunCoroutines(false);
             foreach (Animation a in Live().Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<Animation>()).ToList())
@@ -293,6 +296,18 @@ namespace UnityEngine
         /// <summary>A touch for the next frame (also the mouse button and position).</summary>
         public static void Touch(Vector2 position, TouchPhase phase) { Input.SetTouch(position, phase); }
 
+        /// <summary>The texts the immediate GUI drew in the last frame.</summary>
+        public static IList<string> GuiText { get { return GUI.shown.AsReadOnly(); } }
+
+        /// <summary>Runs a frame in which GUI buttons with this text answer true; false when none was drawn.</summary>
+        public static bool PressGui(string text)
+        {
+            GUI.pressed = text;
+            GUI.pressedHit = false;
+            Step();
+            return GUI.pressedHit;
+        }
+
         /// <summary>The app goes to the background (true) or comes back: OnApplicationPause to every active object.</summary>
         public static void ApplicationPause(bool paused)
         {
@@ -405,7 +420,8 @@ namespace UnityEngine
         public static void LoadLevel(string name) { EngineLoop.LoadLevel(name); }
         public static void LoadLevel(int index) { EngineLoop.LoadLevel(EngineLoop.SceneOrder[index]); }
         public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
-        public static void CaptureScreenshot(string filename) { }
+        /// <summary>The renderer's stand-in: a blank PNG of the screen's size.</summary>
+        public static void CaptureScreenshot(string filename) { System.IO.File.WriteAllBytes(filename, Png.Blank(Screen.width, Screen.height)); }
     }
 
     /// <summary>Key-value store kept in EngineLoop.PrefsPath; Save writes the file.</summary>

@@ -1,6 +1,9 @@
-// Stand-in for Unity's immediate-mode GUI, Gizmos, Handheld, WWW, CrashReport, Social and the Android bridge: kept state, nothing drawn or sent.
+// Stand-in for Unity's immediate-mode GUI, Gizmos, Handheld, WWW, CrashReport, Social and the Android bridge: nothing drawn or sent; the GUI keeps
+// the texts drawn in a frame for the host's show, and its buttons answer the host's taps and presses.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -13,19 +16,53 @@ namespace UnityEngine
 
     public class GUI
     {
+        public delegate void WindowFunction(int id);
+
+        internal static readonly List<string> shown = new List<string>();
+        internal static string pressed;
+        internal static bool pressedHit;
+
         public static Color color { get; set; }
         public static Color contentColor { get; set; }
         public static Matrix4x4 matrix { get; set; }
-        public static GUISkin skin { get; set; }
+        public static GUISkin skin { get; set; } = new GUISkin { box = new GUIStyle() };
+
+        /// <summary>The frame's text, kept for show; a button's or window's text shows in brackets.</summary>
+        internal static string Show(string text) { shown.Add(text); return text; }
+
+        /// <summary>A button named by the host's press this frame.</summary>
+        internal static bool Pressed(string text)
+        {
+            if (text != pressed) return false;
+            pressedHit = true;
+            return true;
+        }
+
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
         public static void EndScrollView() { }
-        public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
+        public static void Box(Rect position, string text) { Show(text); }
+
+        /// <summary>True in the frame when a tap ends inside it (GUI coordinates run from the top left), or when the host presses its text.</summary>
+        public static bool Button(Rect position, string text)
+        {
+            Show("[" + text + "]");
+            foreach (Touch t in Input.touches)
+                if (t.phase == TouchPhase.Ended && position.Contains(new Vector2(t.position.x, Screen.height - t.position.y))) return true;
+            return Pressed(text);
+        }
+
         public static void DragWindow(Rect position) { }
         public static void DrawTexture(Rect position, Texture image) { }
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb) { return value; }
-        public static void Label(Rect position, string text) { }
+        public static void Label(Rect position, string text) { Show(text); }
         public static bool Toggle(Rect position, bool value, string text) { return value; }
+
+        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
+        {
+            Show("[" + text + "]");
+            func(id);
+            return clientRect;
+        }
     }
 
     public class GUILayout
@@ -38,13 +75,46 @@ namespace UnityEngine
         public static void EndVertical() { }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
         public static void EndScrollView() { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { GUI.Show("[" + text + "]"); return GUI.Pressed(text); }
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(string text, params GUILayoutOption[] options) { }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Show(text); }
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Show(text); }
         public static void Space(float pixels) { }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
         public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
+    }
+
+    /// <summary>PNG encoding for the renderer's stand-in: a blank (black) RGB image.</summary>
+    static class Png
+    {
+        internal static byte[] Blank(int width, int height)
+        {
+            var pixels = new MemoryStream();
+            using (var zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal, true))
+                zlib.Write(new byte[(width * 3 + 1) * height], 0, (width * 3 + 1) * height);
+            var png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            Chunk(png, "IHDR", BigEndian(width).Concat(BigEndian(height)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static byte[] BigEndian(int value) { return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }; }
+
+        static void Chunk(Stream png, string type, byte[] data)
+        {
+            byte[] body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            png.Write(BigEndian(data.Length), 0, 4);
+            png.Write(body, 0, body.Length);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in body)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            png.Write(BigEndian((int)~crc), 0, 4);
+        }
     }
 
     public class GUIUtility
@@ -95,10 +165,17 @@ namespace UnityEngine
 
     public class CrashReport
     {
+        static CrashReport last;
         public readonly string text;
         public readonly DateTime time;
-        public static CrashReport lastReport { get { return null; } }
-        public static void RemoveAll() { }
+
+        CrashReport(string text, DateTime time) { this.text = text; this.time = time; }
+
+        public static CrashReport lastReport { get { return last; } }
+        public static void RemoveAll() { last = null; }
+
+        /// <summary>For a test's own call: the report the engine keeps of a crash in an earlier run.</summary>
+        public static void Crashed(string text) { last = new CrashReport(text, DateTime.Now); }
     }
 
     public static class Social

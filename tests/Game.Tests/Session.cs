@@ -12,7 +12,8 @@ using Xunit;
 /// </summary>
 public static class Session
 {
-    public static void Start(bool keepPrefs = false)
+    /// <summary>Returns what the start printed.</summary>
+    public static string Start(bool keepPrefs = false)
     {
         EngineLoop.Reset();
         // A new run of the app has no product details cached and no achievement progress loaded yet.
@@ -23,7 +24,7 @@ public static class Session
         {
             EngineLoop.PrefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         }
-        Run(Program.Start);
+        return Run(Program.Start);
     }
 
     public static string Run(params string[] commands)
