@@ -68,8 +68,7 @@ public class LevelItem : MonoBehaviour {
 	
 	public void OnDisable()
 	{
-		// Clears OnPressed, while Lock and Unlock set OnReleased.
-		buttonSelect.OnPressed = null;
+		buttonSelect.OnReleased = null;
 	}
 	
 }
