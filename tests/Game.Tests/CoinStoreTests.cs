@@ -4,13 +4,6 @@ using Xunit;
 
 public class CoinStoreTests
 {
-    static void StartAtMenu()
-    {
-        Session.Start();
-        UserSession.Instance.Load();
-        Session.Run("wait 6");
-    }
-
     static Vector3[] PackPositions()
     {
         return Object.FindObjectsOfType(typeof(StoreItem)).Cast<StoreItem>().Select(item => item.transform.localPosition).ToArray();
@@ -19,7 +12,7 @@ public class CoinStoreTests
     [Fact]
     public void APackBoughtUnpaidFailsAndOnePaidByTheTestAddsItsCoinsAndRemovesAds()
     {
-        StartAtMenu();
+        Session.StartAtMenu();
 
         string store = Session.Run("press Shop", "wait 1", "press Coin Store", "wait 1", "show");
         Assert.Contains("Store Item(Clone)/Buy/Price: $1.99", store);
@@ -40,7 +33,7 @@ public class CoinStoreTests
     [Fact]
     public void ReopeningTheStoreLaysThePacksOutInTheSamePlaces()
     {
-        StartAtMenu();
+        Session.StartAtMenu();
         Session.Run("press Shop", "wait 1", "press Coin Store", "wait 1");
         Vector3[] first = PackPositions();
 
@@ -53,7 +46,7 @@ public class CoinStoreTests
     [Fact]
     public void RemovingAdsUnpaidFailsAndPaidByTheTestHidesTheButton()
     {
-        StartAtMenu();
+        Session.StartAtMenu();
         Assert.NotNull(RemoveAdPurchase.removeAdSkuInfo);
         Assert.NotNull(DeathSecondLifePurchase.secondLifeSkuInfo);
 

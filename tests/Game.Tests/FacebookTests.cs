@@ -4,17 +4,10 @@ using Xunit;
 
 public class FacebookTests
 {
-    static void StartAtMenu()
-    {
-        Session.Start();
-        UserSession.Instance.Load();
-        Session.Run("wait 6");
-    }
-
     [Fact]
     public void TheFacebookButtonSignsInAndRelabelsItself()
     {
-        StartAtMenu();
+        Session.StartAtMenu();
 
         Assert.Contains("Main Menu/Facebook/Label: Signed in", Session.Run("press Facebook", "wait 1", "show"));
         Assert.True(FacebookFacade.LoggedIn);
@@ -23,7 +16,7 @@ public class FacebookTests
     [Fact]
     public void SharingTheStatsCardPostsAPhotoAndGivesCoinsOnlyTheFirstTime()
     {
-        StartAtMenu();
+        Session.StartAtMenu();
 
         string shared = Session.Run("press Shop", "wait 1", "press Social", "wait 0.5", "press Share", "wait 2", "show");
         Assert.Contains("Container/Message: Thanks for sharing. Here is 100 coins!", shared);

@@ -6,12 +6,8 @@ public class PlayerSelectTests
 {
     static void StartAtCharacters(int coins)
     {
-        Session.Start();
-        UserSession.Instance.Load();
-        GameParameters.Instance.inParameters = new GameParameters.InParameters();
-        UserSession.Instance.GameState.coins = coins;
-        UserSession.Instance.Save();
-        Session.Run("wait 6", "press Characters", "wait 1");
+        Session.StartAtMenu(coins);
+        Session.Run("press Characters", "wait 1");
     }
 
     [Fact]

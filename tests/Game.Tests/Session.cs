@@ -54,6 +54,17 @@ public static class Session
         return output.ToString();
     }
 
+    /// <summary>Starts from a new save with the given coins and upgrades, and runs through the title to the menu.</summary>
+    public static void StartAtMenu(int coins = 0, GameParameters.InParameters parameters = null)
+    {
+        Start();
+        UserSession.Instance.Load();
+        GameParameters.Instance.inParameters = parameters ?? new GameParameters.InParameters();
+        UserSession.Instance.GameState.coins = coins;
+        UserSession.Instance.Save();
+        Run("wait 6");
+    }
+
     /// <summary>Loads a level scene through the host's builder, as level select does, with the given upgrades and coins.</summary>
     public static void StartLevel(string level, float extraLife = 0f, int coins = 0)
     {

@@ -5,12 +5,8 @@ public class StoreTests
 {
     static void StartAtShop(int coins, int restarts = 0)
     {
-        Session.Start();
-        UserSession.Instance.Load();
-        GameParameters.Instance.inParameters = new GameParameters.InParameters { numOfRestart = restarts };
-        UserSession.Instance.GameState.coins = coins;
-        UserSession.Instance.Save();
-        Session.Run("wait 6", "press Shop", "wait 1");
+        Session.StartAtMenu(coins, new GameParameters.InParameters { numOfRestart = restarts });
+        Session.Run("press Shop", "wait 1");
     }
 
     [Fact]
