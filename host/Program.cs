@@ -73,6 +73,10 @@ public static class Program
             case "show":
                 Show(output);
                 break;
+            case "load":
+                Application.LoadLevel(string.Join(" ", words.Skip(1)));
+                EngineLoop.Step();
+                break;
             case "quit":
                 return false;
             default:
