@@ -29,6 +29,17 @@ public class FacebookTests
     }
 
     [Fact]
+    public void RatingOpensTheStorePageAndMarksItDone()
+    {
+        Session.StartAtMenu();
+
+        string rated = Session.Run("press Shop", "wait 1", "press Social", "wait 0.5", "press Rate", "wait 1");
+        Assert.Contains("OpenURL market://details?id=com.example.ninja", rated);
+        Assert.True(UserSession.Instance.GameState.hasRated);
+        Assert.DoesNotContain("Social Panel/Rate/Label", Session.Run("show"));
+    }
+
+    [Fact]
     public void AChaosScorePostedAfterAskingShowsOnTheFacebookBoard()
     {
         Session.StartLevel("Chaos 2", extraLife: 100f);
