@@ -28,7 +28,7 @@ namespace UnityEngine
         public static GUISkin skin { get; set; } = new GUISkin { box = new GUIStyle() };
 
         /// <summary>The frame's text, kept for show; a button's or window's text shows in brackets.</summary>
-        internal static string Show(string text) { shown.Add(text); return text; }
+        internal static void Show(string text) { shown.Add(text); }
 
         /// <summary>A button named by the host's press this frame.</summary>
         internal static bool Pressed(string text)

@@ -58,7 +58,12 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go)) found.Add(go);
                 found.AddRange(go._components.Where(type.IsInstanceOfType));
             }
-            // An array of the asked type, as Unity's, so that callers may cast it to T[].
+            return TypedArray(type, found);
+        }
+
+        /// <summary>An array of the asked type, as Unity's, so that callers may cast it to T[].</summary>
+        internal static Object[] TypedArray(Type type, List<Object> found)
+        {
             var result = (Object[])Array.CreateInstance(type, found.Count);
             found.CopyTo(result);
             return result;
