@@ -7,11 +7,7 @@ public class DeveloperToolTests
 {
     static void StartTestRound()
     {
-        Session.Start();
-        UserSession.Instance.Load();
-        GameParameters.Instance.inParameters = new GameParameters.InParameters { extraLife = 100f };
-        UserSession.Instance.Save();
-        Session.Run(() => { Application.LoadLevel("Test Round"); EngineLoop.Step(); });
+        Session.StartLevel("Test Round", extraLife: 100f);
         Session.Run("wait 4");
     }
 

@@ -25,17 +25,6 @@ public class HazardTests
 
     static bool Trapped() { return GameplayEventRecorder.Instance[Event.HitByEnviromentTrap] > 0; }
 
-    /// <summary>Runs the round until done holds, doing the given step each quarter second.</summary>
-    static bool Until(Func<bool> done, float seconds = 30f, Action step = null)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.25f)
-        {
-            if (step != null) step();
-            Session.Run("wait 0.25");
-        }
-        return done();
-    }
-
     static void MovePlayerTo(Vector3 position)
     {
         Transform player = Manager.Player.transform;
@@ -46,8 +35,8 @@ public class HazardTests
     public void ParasailingNinjasDropBombsThatBlowUpBesideThePlayer()
     {
         Start<BombSpawner>(new LevelDefinition.LevelParameters { airBombRate = 0.5f, airBombCount = 1 }, "Chaos 6");
-        Assert.True(Until(() => Object.FindObjectOfType(typeof(ParasailingNinja)) != null));
-        Assert.True(Until(Trapped));
+        Assert.True(Session.Until(() => Object.FindObjectOfType(typeof(ParasailingNinja)) != null));
+        Assert.True(Session.Until(Trapped));
         Assert.True(Manager.Player.currentLife < Manager.Player.maxLife);
     }
 
@@ -55,8 +44,8 @@ public class HazardTests
     public void BirdsDropOnThePlayerAsTheyFlyOver()
     {
         Start<BirdSpawner>(new LevelDefinition.LevelParameters { birdRate = 1f, pooCount = 1 }, "Chaos 4");
-        Assert.True(Until(() => Object.FindObjectOfType(typeof(Bird)) != null));
-        Assert.True(Until(() => Object.FindObjectOfType(typeof(PooEffect)) != null));
+        Assert.True(Session.Until(() => Object.FindObjectOfType(typeof(Bird)) != null));
+        Assert.True(Session.Until(() => Object.FindObjectOfType(typeof(PooEffect)) != null));
         Assert.Equal(Manager.Player.transform, ((PooEffect)Object.FindObjectOfType(typeof(PooEffect))).transform.parent);
     }
 
@@ -64,7 +53,7 @@ public class HazardTests
     public void AMonkeysBananaTripsThePlayer()
     {
         Start<MonkeySpawner>(new LevelDefinition.LevelParameters { monkeyRate = 0.5f }, "Chaos 5");
-        Assert.True(Until(Trapped, 30f, () =>
+        Assert.True(Session.Until(Trapped, 30f, () =>
         {
             GameObject banana = GameObject.Find("Banana(Clone)");
             if (banana != null) MovePlayerTo(banana.transform.position);
@@ -76,7 +65,7 @@ public class HazardTests
     public void ASnakeBitesThePlayerOnItsWayAcross()
     {
         Start<SnakeSpawner>(new LevelDefinition.LevelParameters { snakeRate = 0.5f, snakeCount = 1 }, "Chaos 7");
-        Assert.True(Until(Trapped));
+        Assert.True(Session.Until(Trapped));
         Assert.Equal(1, GameplayEventRecorder.Instance[Event.HitByEnviromentTrap]);
     }
 
@@ -85,7 +74,7 @@ public class HazardTests
     {
         Start<KangarooSpawner>(new LevelDefinition.LevelParameters { kangarooRate = 0.5f, kangarooCount = 1 }, "Chaos 8");
         Kangaroo kangaroo = null;
-        Assert.True(Until(Trapped, 30f, () =>
+        Assert.True(Session.Until(Trapped, 30f, () =>
         {
             kangaroo = kangaroo ?? (Kangaroo)Object.FindObjectsOfType(typeof(Kangaroo)).FirstOrDefault(k => ((Kangaroo)k).GetComponentInChildren<Renderer>().enabled);
             if (kangaroo != null) MovePlayerTo(kangaroo.transform.position);
@@ -96,7 +85,7 @@ public class HazardTests
     public void SpikeTrapsUnderThePlayerHurtWhenTheySpringOut()
     {
         Start<SpikeSpawner>(new LevelDefinition.LevelParameters { spikeTrapRate = 0.5f, spikeCount = 3 }, "Chaos 4");
-        Assert.True(Until(Trapped));
+        Assert.True(Session.Until(Trapped));
         Assert.Contains(Object.FindObjectsOfType(typeof(Spike)).Cast<Spike>(), s => s.SpikeStatus != Spike.Status.Idle);
     }
 
@@ -104,14 +93,14 @@ public class HazardTests
     public void ASnowBallRollsIntoThePlayer()
     {
         Start<SnowBallSpawner>(new LevelDefinition.LevelParameters { snowBallRate = 0.5f, snowBallCount = 1 }, "Chaos 8");
-        Assert.True(Until(Trapped));
+        Assert.True(Session.Until(Trapped));
     }
 
     [Fact]
     public void ARoofFallsOnThePlayer()
     {
         Start<FallingRoofSpawner>(new LevelDefinition.LevelParameters { fallingRoofRate = 0.5f, fallingRoofCount = 1 }, "Chaos 6");
-        Assert.True(Until(Trapped));
+        Assert.True(Session.Until(Trapped));
     }
 
     [Fact]
@@ -142,7 +131,7 @@ public class HazardTests
     public void AChestLastsItsLifeTimeFromLandingNotFromItsFirstBounce()
     {
         var chests = Start<TreasureChestSpawner>(new LevelDefinition.LevelParameters(), "Chaos 1");
-        Assert.True(Until(() => chests.Chests.Count > 0, 40f));
+        Assert.True(Session.Until(() => chests.Chests.Count > 0, 40f));
         TreasureChest chest = chests.Chests[0];
         while (!chest.HasLanded) Session.Run("wait 0.05");
 

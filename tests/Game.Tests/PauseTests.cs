@@ -3,7 +3,7 @@ using Xunit;
 
 public class PauseTests
 {
-    static GameManager Manager { get { return (GameManager)Object.FindObjectOfType(typeof(GameManager)); } }
+    static GameManager Manager { get { return Session.Manager; } }
 
     /// <summary>Takes the player's last life as an enemy shuriken would.</summary>
     static void Die()

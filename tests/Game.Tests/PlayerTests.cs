@@ -17,7 +17,7 @@ public class PlayerTests
 
     static Enemy WaitForVisibleEnemy()
     {
-        for (int i = 0; i < 40 && !Manager.Enemies.Any(e => e.IsVisible); i++) Session.Run("wait 0.25");
+        Session.Until(() => Manager.Enemies.Any(e => e.IsVisible), 10f);
         return Manager.Enemies.First(e => e.IsVisible);
     }
 

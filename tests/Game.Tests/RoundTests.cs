@@ -4,7 +4,7 @@ using Xunit;
 
 public class RoundTests
 {
-    static GameManager Manager { get { return (GameManager)Object.FindObjectOfType(typeof(GameManager)); } }
+    static GameManager Manager { get { return Session.Manager; } }
 
     [Fact]
     public void AStoryRoundWonByTimeShowsTheResultsAndSavesTheRecordAndUnlocks()

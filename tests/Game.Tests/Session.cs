@@ -54,28 +54,41 @@ public static class Session
         return output.ToString();
     }
 
-    /// <summary>Starts from a new save with the given coins and upgrades, and runs through the title to the menu.</summary>
-    public static void StartAtMenu(int coins = 0, GameParameters.InParameters parameters = null)
+    /// <summary>Starts the game from a new save that holds the given coins and upgrades.</summary>
+    static void StartWithSave(int coins, GameParameters.InParameters parameters)
     {
         Start();
         UserSession.Instance.Load();
-        GameParameters.Instance.inParameters = parameters ?? new GameParameters.InParameters();
+        GameParameters.Instance.inParameters = parameters;
         UserSession.Instance.GameState.coins = coins;
         UserSession.Instance.Save();
+    }
+
+    /// <summary>Starts from a new save with the given coins and upgrades, and runs through the title to the menu.</summary>
+    public static void StartAtMenu(int coins = 0, GameParameters.InParameters parameters = null)
+    {
+        StartWithSave(coins, parameters ?? new GameParameters.InParameters());
         Run("wait 6");
     }
 
     /// <summary>Loads a level scene through the host's builder, as level select does, with the given upgrades and coins.</summary>
     public static void StartLevel(string level, float extraLife = 0f, int coins = 0)
     {
-        Session.Start();
-        UserSession.Instance.Load();
-        GameParameters.Instance.inParameters = new GameParameters.InParameters { extraLife = extraLife };
+        StartWithSave(coins, new GameParameters.InParameters { extraLife = extraLife });
         GameParameters.Instance.outParameters.win = false;
-        UserSession.Instance.GameState.coins = coins;
-        UserSession.Instance.Save();
         LevelSelectController.lastLevelName = level;
-        Session.Run(() => { Application.LoadLevel(level); EngineLoop.Step(); });
+        Run(() => { Application.LoadLevel(level); EngineLoop.Step(); });
+    }
+
+    /// <summary>Runs the game a step at a time, doing the given step first each time, until done holds or the time runs out.</summary>
+    public static bool Until(Func<bool> done, float seconds = 30f, Action step = null, float interval = 0.25f)
+    {
+        for (float t = 0; t < seconds && !done(); t += interval)
+        {
+            if (step != null) step();
+            Run("wait " + interval);
+        }
+        return done();
     }
 
     public static GameManager Manager { get { return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager)); } }

@@ -18,12 +18,7 @@ public class TutorialTests
 
     static void Until(Func<bool> done, Action step, float seconds = 60f)
     {
-        for (float t = 0; t < seconds && !done(); t += 0.5f)
-        {
-            step();
-            Session.Run("wait 0.5");
-        }
-        Assert.True(done(), Session.Run("show"));
+        Assert.True(Session.Until(done, seconds, step, 0.5f), Session.Run("show"));
     }
 
     /// <summary>Swipes at a visible enemy every half second until done holds.</summary>
