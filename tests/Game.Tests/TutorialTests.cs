@@ -102,14 +102,14 @@ public class TutorialTests
     {
         Session.StartLevel("Story 1", extraLife: 100f);
         Session.Run("wait 3.5");
-        Enemy enemy = null;
-        Until(() => (enemy = Manager.Enemies.FirstOrDefault(e => e.IsVisible)) != null, () => { });
+        // No enemy about, so no hit keeps the player from throwing.
+        Session.Calm();
         Player player = Manager.Player;
         player.AttackMode = Player.AttackType.AccuracyBased;
         Session.Run("wait 8");
 
-        Camera cam = Camera.main;
-        player.QueueSwipe(cam.WorldToScreenPoint(player.transform.position), cam.WorldToScreenPoint(enemy.cachedTransform.position));
+        Vector3 from = Camera.main.WorldToScreenPoint(player.transform.position);
+        player.QueueSwipe(from, from + Vector3.up * 300f);
         Session.Run("wait 0.05");
 
         Shuriken shuriken = Manager.Shurikens.Single(s => s.OwnerIndex == -1);
