@@ -9,7 +9,10 @@ public class PauseTests
     static void Die()
     {
         Player player = Manager.Player;
-        while (Manager.GeneratedEnemyTypes.Count == 0) Session.Run("wait 0.25");
+        Session.Until(() => Manager.GeneratedEnemyTypes.Count > 0);
+        // No enemy hit may leave the player invincible when the last life is taken.
+        Session.Calm();
+        Session.Until(() => !player.invincible);
         Session.Run(() => { player.currentLife = 1f; player.Damage(player.transform.position, 1f, Player.WeaponType.Shruiken, 1f); });
         Session.Run("wait 1.5");
     }
