@@ -242,6 +242,7 @@ public class Achievements
             if (!allachievementprogress.achieved)
             {
                 allachievementprogress.progress = allachievement.totalProgress;
+                allachievementprogress.modified = true;
                 allachievementprogress.achieved = true;
                 if (onAcquireAchievement != null)
                 {

@@ -69,6 +69,8 @@ public class ScoreTests
         Assert.Null(Achievements.Instance["ALL"]);
         Achievements.Instance.SetProgress("ULS", 1f);
         Assert.True(Achievements.Instance["ALL"].achieved);
+        GameCentreManager.ReportAchievements(Achievements.Instance);
+        Assert.Equal(1f, PlayGameServices.getAllAchievementMetadata().Single(a => a.achievementId == "all").progress);
     }
 
     [Fact]
@@ -87,5 +89,17 @@ public class ScoreTests
             "press Scores", "wait 1", "press Leaderboards", "press World", "show");
         Assert.Contains("Score Item(Clone)/Name: 1. Player", world);
         Assert.Contains(string.Format("Score Item(Clone)/Score: {0:n0}", score), world);
+    }
+
+    [Fact]
+    public void TheResultsBoardsPlayGamesTabListsThePostedScore()
+    {
+        Session.StartLevel("Chaos 3", extraLife: 100f);
+        Session.Run("wait 4");
+        Session.Run(() => Session.Manager.GameFlow.StateMachine.Fire(GameFlow.Trigger.FinishLose));
+        Session.Run("wait 3");
+
+        string board = Session.Run("press Board/Play Games", "wait 1", "show");
+        Assert.Contains(string.Format("Board/Score 1/Label: 1. {0:n0}\nPlayer", GameParameters.Instance.outParameters.scoreGet), board.Replace("\r", ""));
     }
 }
