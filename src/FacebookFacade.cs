@@ -174,7 +174,7 @@ public class FacebookFacade {
 		
 		GetPermissions((currentPerm) => {
 			if(currentPerm != null) {				
-				// Write access requires both permission keys to be present.
+				// Write access requires the publish_actions permission.
 				bool foundWrite = currentPerm.ContainsKey("publish_actions");
 				
 				bool foundRead = currentPerm.ContainsKey("user_games_activity") || 

@@ -1,6 +1,7 @@
 // Stand-in for the Facebook Unity SDK (FB, FBResult, Facebook.MiniJSON): a local user signs in, and FB.API answers from an in-memory graph.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Facebook;
@@ -30,7 +31,7 @@ public class FB
 
     static FB() { EngineLoop.ResetHooks += () => { IsLoggedIn = false; permissions.Clear(); scores.Clear(); friends.Clear(); }; }
 
-    /// <summary>For a test's own call: a friend of the player who plays the game, with a score.</summary>
+    /// <summary>A friend of the player who plays the game, with a score: from the friends file, or a test's own call.</summary>
     public static void AddFriend(string id, string name, long score)
     {
         friends[id] = name;
@@ -40,7 +41,16 @@ public class FB
     public static string AppId { get { return "app"; } }
     public static bool IsLoggedIn { get; private set; }
 
-    public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null) { onInitComplete(); }
+    /// <summary>The friends who play the game, read at Init from this file in the working directory when it is there.</summary>
+    const string friendsPath = "facebook-friends.json";
+
+    public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
+    {
+        if (File.Exists(friendsPath))
+            foreach (Dictionary<string, object> friend in (List<object>)Json.Deserialize(File.ReadAllText(friendsPath)))
+                AddFriend((string)friend["id"], (string)friend["name"], (long)friend["score"]);
+        onInitComplete();
+    }
 
     /// <summary>Signs the local user in with the asked permissions.</summary>
     public static void Login(string scope = "", FacebookDelegate callback = null)
