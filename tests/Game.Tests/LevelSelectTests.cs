@@ -56,13 +56,28 @@ public class LevelSelectTests
         StartAtMenu(won: true, lastLevel: "Story 1");
 
         string list = Session.Run("press Level Select", "wait 1", "press Story", "press OK", "wait 1", "show");
-        Assert.Contains("Container/Message: Congratulations! New levels unlocked: Story 2, Chaos 2", list);
+        Assert.Contains("Container/Message: Congratulations! New levels unlocked: Story 2, Chaos 2, Chaos 3", list);
         Assert.Contains("Level Icon(Clone)/Number: 2", list);
         Session.Run("press OK", "press Close", "wait 1");
 
         Session.Start(keepPrefs: true);
         Session.Run("wait 6", "press Level Select", "wait 1", "press OK", "wait 1");
-        Assert.Equal(new[] { "Tutorial", "Story 1", "Chaos 1", "Story 2", "Chaos 2" }, UserSession.Instance.GameState.UnlockedLevels);
+        Assert.Equal(new[] { "Tutorial", "Story 1", "Chaos 1", "Story 2", "Chaos 2", "Chaos 3" }, UserSession.Instance.GameState.UnlockedLevels);
+    }
+
+    [Fact]
+    public void WinningTheThreeStoryLevelsUnlocksEveryLevelAndItsAchievement()
+    {
+        StartAtMenu();
+        foreach (string level in new[] { "Story 1", "Story 2", "Story 3" })
+        {
+            GameParameters.Instance.outParameters.win = true;
+            LevelSelectController.lastLevelName = level;
+            Session.Run("press Level Select", "wait 1", "press Story", "press OK", "wait 1", "press OK", "press Close", "wait 1");
+        }
+
+        Assert.Equal(13, UserSession.Instance.GameState.UnlockedLevels.Count);
+        Assert.True(Achievements.Instance["ULL"].achieved);
     }
 
     [Fact]

@@ -121,7 +121,7 @@ public class TutorialTests
     {
         Session.StartLevel("Story 1", extraLife: 100f);
         Session.Run("wait 12");
-        Assert.Contains("Tutorial Hud/Try: Tap an enemy to attack", Session.Run("show"));
+        Assert.Contains("Tutorial Hud/Try: Swipe towards an enemy to attack", Session.Run("show"));
 
         Session.StartLevel("Story 1", extraLife: 100f);
         Session.Run("wait 3.5");
@@ -129,7 +129,7 @@ public class TutorialTests
         {
             Enemy enemy = Manager.Enemies.FirstOrDefault(e => e.IsVisible);
             if (enemy != null) Session.SwipeTowards(enemy.cachedTransform.position + Vector3.up * 1.5f);
-            Assert.DoesNotContain("Try: Tap an enemy to attack", Session.Run("wait 2", "show"));
+            Assert.DoesNotContain("Try: Swipe towards an enemy to attack", Session.Run("wait 2", "show"));
         }
     }
 }
