@@ -24,6 +24,8 @@ public class StoreController : BaseMenuController
 
     [SerializeField]
     private MenuText menuText;
+    [SerializeField]
+    private PurchaseAnimation purchaseAnimation;
 
     private GameParameters _gameParameters;
 
@@ -72,6 +74,7 @@ public class StoreController : BaseMenuController
                             Debug.LogError("Removing coins failed");
 
                         bought();
+                        purchaseAnimation.PlayPurchaseAnimation(description, currentUpgrade.IconName);
                         if (AllUpgradePurchased())
                         {
                             Achievements.Instance.SetProgress("ULS", 1f);
@@ -110,7 +113,10 @@ public class StoreController : BaseMenuController
                         if (menuController.RemoveCoins(amount) == false)
                             Debug.LogError("Removing coins failed");
                         else
+                        {
                             bought();
+                            purchaseAnimation.PlayPurchaseAnimation(description, currentConsumable.IconName);
+                        }
                     }, menuText.buyText, menuText.cancelText);
                 }
             };

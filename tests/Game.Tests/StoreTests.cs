@@ -15,7 +15,9 @@ public class StoreTests
         StartAtShop(1000);
 
         Assert.Contains("Container/Message: Upgrade your Armour for 300 coins?", Session.Run("press Upgrade(Clone)/Buy#1", "wait 1", "show"));
-        string upgraded = Session.Run("press Yes", "wait 1", "show");
+        Assert.Contains("Store Panel/Purchase/Label: More life at the start of a round", Session.Run("press Yes", "show"));
+        string upgraded = Session.Run("wait 1", "show");
+        Assert.DoesNotContain("Purchase/Label", upgraded);
         Assert.Contains("Coin Root/Coins: 700", upgraded);
         Assert.Contains("Upgrade(Clone)/Price: 900", upgraded);
         Assert.Equal(1f, GameParameters.Instance.inParameters.extraLife);
