@@ -73,6 +73,11 @@ public static class Program
             case "show":
                 Show(output);
                 break;
+            case "background":
+            case "foreground":
+                EngineLoop.ApplicationPause(words[0] == "background");
+                EngineLoop.Step();
+                break;
             case "load":
                 Application.LoadLevel(string.Join(" ", words.Skip(1)));
                 EngineLoop.Step();
