@@ -232,9 +232,9 @@ public class BatchRenderer : MonoBehaviour
         skinnedMeshRenderer.updateWhenOffscreen = true;
         
         var mesh = new Mesh();
-        // There is one submesh per definition, but instanced definitions add no triangles, so the
-        // material and submesh lists follow only the merged ones.
-        mesh.subMeshCount = modelDefs.Length;
+        // Instanced definitions add no triangles, so the material and submesh lists follow only
+        // the merged ones, one submesh each.
+        mesh.subMeshCount = tris.Count;
         mesh.vertices = vertices.ToArray();
         mesh.uv = uvs.ToArray();
         for (int i = 0; i < tris.Count; i++)

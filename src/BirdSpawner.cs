@@ -198,7 +198,7 @@ public class BirdSpawner : GameManagable {
 
 	private IEnumerator SpreadAttack(Bird transBird, float offset)
 	{
-		// With count 1 the loop below would run zero times, since -0 to 0 is empty.
+		// A single projectile drops at once, straight down.
 		if(count == 1) 
 		{
 			StartCoroutine (Attack (transBird, 0));
@@ -207,7 +207,7 @@ public class BirdSpawner : GameManagable {
 		{
 			// Offsets are symmetric around zero: count 4 gives i = -2..1, x speeds -0.4, -0.2, 0,
 			// 0.2.
-			for (int i = -count / 2; i < count / 2; i++) 
+			for (int i = -count / 2; i < count - count / 2; i++) 
 			{
 				base.StartCoroutine (Attack (transBird, offset * i));
                 yield return new WaitForSeconds(0.1f);

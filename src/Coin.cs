@@ -48,9 +48,9 @@ public class Coin : MonoBehaviour
 
     public void Destroy()
     {
-        // The callback is skipped when its target object no longer exists, which covers an owner
-        // destroyed before this coin.
-        if (_onDestroy != null && _onDestroy.Target != null)
+        // The callback is skipped when its target is a destroyed object, which covers an owner
+        // destroyed before this coin; a static callback has no target and always runs.
+        if (_onDestroy != null && (!(_onDestroy.Target is UnityEngine.Object) || (UnityEngine.Object)_onDestroy.Target != null))
         {
             _onDestroy(this);
         }

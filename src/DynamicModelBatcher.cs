@@ -24,8 +24,8 @@ public class DynamicModelBatcher : MonoBehaviour
 		var newArr = new List<BatchRenderer.ModelDef>(batch.modelDefs);
 		newArr.Add(new BatchRenderer.ModelDef()
 		           {
-						mesh = _allRenders[0].GetComponent<MeshFilter>().mesh,
-						material = _allRenders[0].material,
+						mesh = _allRenders[0].GetComponent<MeshFilter>().sharedMesh,
+						material = _allRenders[0].sharedMaterial,
 						poolSize = _allRenders.Length,
 						id = _allRenders[0].name,
 		           });

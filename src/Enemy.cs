@@ -185,7 +185,7 @@ public class Enemy : MonoBehaviour {
     }
     
     /// <summary>
-    /// Picks one allowed special attack uniformly; an empty or unassigned array makes this throw.
+    /// Picks one allowed special attack uniformly; AttackLoop calls it only when there is one.
     /// </summary>
     EnemySpecialAttackType ChooseRandomSpecialAttack() {
         return availableSpecialAttackTypes[Random.Range(0, availableSpecialAttackTypes.Length)];
@@ -322,11 +322,11 @@ public class Enemy : MonoBehaviour {
                     normalAttack = true;
                 }
                 else {
-                    normalAttack = Random.Range(0f, 1f) >= specialAttackRate;
+                    normalAttack = Random.Range(0f, 1f) >= specialAttackRate || availableSpecialAttackTypes.Length == 0;
                 }
-                // The trigger is cleared before the throws below, so !_syncronizeAttackTrigger is
-                // true unless a teammate re-sets it. Synchronized throws therefore still notify
-                // others.
+                // The trigger is cleared before the throws below; a synchronized throw does not
+                // notify others in turn.
+                bool synchronized = _syncronizeAttackTrigger;
                 _syncronizeAttackTrigger = false;
                 if (normalAttack) {
                     float burgerShurikenProbability = _gameManager.Timeline.GetCurrentLevelParameter().burgerShurikenProbability;
@@ -336,7 +336,7 @@ public class Enemy : MonoBehaviour {
                         yield return StartCoroutine(ThrowWeapon(ramenSpeed, Shuriken.ShurikenType.Burger, false));
                     }
                     else {
-                        yield return StartCoroutine(ThrowWeapon(weaponSpeed, normalWeaponType, !_syncronizeAttackTrigger));    
+                        yield return StartCoroutine(ThrowWeapon(weaponSpeed, normalWeaponType, !synchronized));    
                     }
                     
                 }
@@ -357,13 +357,13 @@ public class Enemy : MonoBehaviour {
                             yield return StartCoroutine(SpecialAttackShotGun());
                             break;
                         case EnemySpecialAttackType.Missile:
-                            yield return StartCoroutine(ThrowWeapon(weaponSpeed, Shuriken.ShurikenType.Scythe, !_syncronizeAttackTrigger));
+                            yield return StartCoroutine(ThrowWeapon(weaponSpeed, Shuriken.ShurikenType.Scythe, !synchronized));
                             break;
                         case EnemySpecialAttackType.Boomerang:
-                            yield return StartCoroutine(ThrowWeapon(weaponSpeed, Shuriken.ShurikenType.Dragon, !_syncronizeAttackTrigger));
+                            yield return StartCoroutine(ThrowWeapon(weaponSpeed, Shuriken.ShurikenType.Dragon, !synchronized));
                             break;
                         case EnemySpecialAttackType.Zigzag:
-                            yield return StartCoroutine(ThrowWeapon(weaponSpeed, Shuriken.ShurikenType.Lotus, !_syncronizeAttackTrigger));
+                            yield return StartCoroutine(ThrowWeapon(weaponSpeed, Shuriken.ShurikenType.Lotus, !synchronized));
                             break;
                         default:
                             break;

@@ -18,6 +18,7 @@ public class EventTimeline : MonoBehaviour {
     /// </summary>
     private LevelDefinition.LevelParameters _currentParameters;
     public float timeMultiplier = 1.0f;
+    private GameObject _coroutineRunner;
 
     public void Init(GameManager gameManager, bool dummyMode = false) {
         _gameManager = gameManager;
@@ -67,9 +68,12 @@ public class EventTimeline : MonoBehaviour {
     /// <returns></returns>
     private IEnumerator Run() {
         // Ramen loops run on this separate object, so the StopAllCoroutines below ends them
-        // without stopping Run.
-        GameObject coroutineRunner = new GameObject("timeline runner");
-        CoroutineRunner runner = coroutineRunner.AddComponent<CoroutineRunner>();
+        // without stopping Run. The runner of an earlier run goes with its loops; this one goes
+        // when the timeline ends or with its owner.
+        if (_coroutineRunner != null) Destroy(_coroutineRunner);
+        _coroutineRunner = new GameObject("timeline runner");
+        _coroutineRunner.transform.parent = transform;
+        CoroutineRunner runner = _coroutineRunner.AddComponent<CoroutineRunner>();
 
         int currentStage = 0;
         while (currentStage < levelDefinition.valueInfos.Length) {
@@ -96,6 +100,7 @@ public class EventTimeline : MonoBehaviour {
 
             currentStage++;
         }
+        Destroy(_coroutineRunner);
 
         // Set before firing so that FinishWin handlers see it.
         GameParameters.Instance.outParameters.win = true;

@@ -88,12 +88,13 @@ public class GameAnalyzer : MonoBehaviour {
 	[SerializeField]
 	private UIButtonMessage activeButton;
 	
-    private Rect windowRect = new Rect(margin, margin, Screen.width - (margin*2), Screen.height - (margin*2));
+    private Rect windowRect;
 	private bool _active = false;
 
 	void Start()
 	{
 		_gameManager = FindObjectOfType(typeof(GameManager)) as GameManager;
+		windowRect = new Rect(margin, margin, Screen.width - (margin*2), Screen.height - (margin*2));
 		_analyzeData = new AnalyzeData();
 		_historyAnalyzeData = new AnalyzeData();
 		activeButton.OnReleased = () => { _active = !_active; };

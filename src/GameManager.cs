@@ -269,7 +269,7 @@ public class GameManager : PreloadObject
         // The camera and the objects sit 10000 units away, far from the play area, so nothing
         // preloaded can be seen or touched by gameplay.
         preloadCamera.transform.position = new Vector3(10000, 0, 0);
-        Vector3 offsetPos = camGO.transform.position + new Vector3(10000, 0, 999);
+        Vector3 offsetPos = camGO.transform.position + new Vector3(0, 0, 999);
         float oldVolume = AudioListener.volume;
         // The listener is muted while preloading so any sound the preloaded objects make is not
         // heard. Volume is restored once all preloaders are done.

@@ -359,15 +359,15 @@ public class InGameHud : MonoBehaviour
     }
 
     /// <summary>
-    /// Finished actions are collected and removed after the loop because the list cannot change
-    /// during foreach.
+    /// Finished actions are collected and removed after the loop. The loop runs over a copy, so a
+    /// callback may add actions; they start on the next pass.
     /// </summary>
     protected IEnumerator UpdateHudActions()
     {
         while (true)
         {
             List<HudAction> removeHudActions = new List<HudAction>();
-            foreach (HudAction hudAction in _hudActions)
+            foreach (HudAction hudAction in _hudActions.ToArray())
             {
                 if (!hudAction.started)
                 {

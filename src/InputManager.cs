@@ -317,6 +317,12 @@ public class InputManager {
 										
 					}
 				}
+			} else if (touch.phase == TouchPhase.Canceled && touch.fingerId == _lastId) {
+
+				// A cancelled touch makes no tap or swipe, but frees tracking for the next Began.
+				_fingerMoved = false;
+				_lastId = -1;
+				return;
 			}
 		}
 	}

@@ -32,7 +32,7 @@ public class Area {
 			{
 				// Each exclusion is tested as a flattened box at height 0, 10 units tall, so only
 				// x and z matter.
-				if(new Bounds(new Vector3(e.center.x, 0, e.center.z), new Vector3(e.extents.x, 10, e.extents.z)).Contains(point))
+				if(new Bounds(new Vector3(e.center.x, 0, e.center.z), new Vector3(e.size.x, 10, e.size.z)).Contains(point))
 				{
 					inExclude = true;
 					break;
@@ -56,10 +56,9 @@ public class Area {
 
 	public bool Contains (Vector3 pos)
 	{
-		// Rotates the point into the box's frame around the world origin, not around
-		// bounds.center.
-		Matrix4x4 boundsMatrix = Matrix4x4.TRS (Vector3.zero, Quaternion.Euler (-rotation.x, -rotation.y, -rotation.z), Vector3.one);
-		return bounds.Contains (boundsMatrix.MultiplyPoint (pos));
+		// Turns the point back into the box's frame around bounds.center.
+		Matrix4x4 boundsMatrix = Matrix4x4.TRS (Vector3.zero, Quaternion.Inverse (Quaternion.Euler (rotation.x, rotation.y, rotation.z)), Vector3.one);
+		return bounds.Contains (bounds.center + boundsMatrix.MultiplyPoint (pos - bounds.center));
 	}
 
 	/// <summary>

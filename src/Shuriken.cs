@@ -285,8 +285,8 @@ public class Shuriken : MonoBehaviour
 		    return;
 	    }
 
-        // A background hit queues a one second delayed destroy, but the water or else branch below
-        // always runs as well.
+        // A background hit queues a one second delayed destroy; water and any other hit destroy at
+        // once.
         if (((1 << collision.gameObject.layer) & bg) != 0)
         {
             StopAllCoroutines();
@@ -300,7 +300,7 @@ public class Shuriken : MonoBehaviour
             StopAllCoroutines();
             StartCoroutine(Destroy(0f));
         }
-        else
+        else if (((1 << collision.gameObject.layer) & bg) == 0)
         {
             StopAllCoroutines();
             StartCoroutine(Destroy(0f));

@@ -658,9 +658,10 @@ public class Tutorial : MonoBehaviour
         hud.ShowMessage(TutorialHud.MenuPos.Centre, mission, () => {
             onStart();
             StartCoroutine(routine);
-            // Dismissing the bottom message advances the state even when the mission coroutine has
-            // not finished.
+            // Dismissing the bottom message stops the mission coroutine, the only one running by
+            // then, and advances the state.
             hud.ShowMessage(TutorialHud.MenuPos.Bottom, info, () => {
+                StopAllCoroutines();
                 DisableControls();
                 _stateMachine.Fire(Trigger.GoNext);
             }, false);

@@ -174,6 +174,8 @@ public class TutorialHud : MonoBehaviour
 				break;
 		}
 		
+		// An earlier message's pending button timer is dropped, so it cannot switch a button on.
+		Go.killAllTweensWithTarget(this);
 		// The button starts enabled so the zero-delay case needs no branch of its own.
 		panel.ButtonA.gameObject.SetActive(true);
 		if (showButtonDelay > 0)

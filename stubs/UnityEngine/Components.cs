@@ -327,6 +327,7 @@ namespace UnityEngine
         public bool isVisible { get { return _visible; } }
         public Material material { get { if (m_Materials.Length == 0) m_Materials = new[] { new Material(Shader.Find("Diffuse")) }; return m_Materials[0]; } set { m_Materials = new[] { value }; } }
         public Material[] materials { get { return m_Materials; } set { m_Materials = value; } }
+        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
         /// <summary>OnBecameVisible and OnBecameInvisible when a renderer's bounds enter or leave the main camera's view.</summary>

@@ -191,4 +191,20 @@ public class HazardTests
         Session.Run("wait 0.1");
         Assert.Null(Object.FindObjectOfType(typeof(DefensiveObject)));
     }
+
+    [Fact]
+    public void AnAreaHoldsPointsOfItsTurnedBoxAndPicksNoneInAnExcludedOne()
+    {
+        var turned = new Area { rotation = new Vector3(0f, 90f, 0f), bounds = new Bounds(new Vector3(10f, 0f, 0f), new Vector3(8f, 2f, 2f)) };
+        Assert.True(turned.Contains(new Vector3(10f, 0f, 3f)));
+        Assert.False(turned.Contains(new Vector3(13f, 0f, 0f)));
+
+        var area = new Area { bounds = new Bounds(Vector3.zero, new Vector3(20f, 2f, 20f)) };
+        var excluded = new Bounds(new Vector3(5f, 0f, 5f), new Vector3(6f, 2f, 6f));
+        for (int i = 0; i < 200; i++)
+        {
+            Vector3 point = area.GetRandomXZ(new[] { excluded });
+            Assert.False(Mathf.Abs(point.x - 5f) < 3f && Mathf.Abs(point.z - 5f) < 3f, point.ToString());
+        }
+    }
 }

@@ -134,6 +134,32 @@ public class PlayerTests
     }
 
     [Fact]
+    public void ATeammatesThrowMakesAnEnemyThrowAtOnceButItsSynchronizedThrowWarnsNoOne()
+    {
+        StartRound();
+        Assert.True(Session.Until(() => Manager.Enemies.Count(e => e.IsVisible) >= 2, 20f));
+        Manager.MaxEnemyNum = 0;
+        Enemy[] enemies = Manager.Enemies.ToArray();
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        Session.Run(() =>
+        {
+            foreach (Enemy enemy in enemies)
+            {
+                typeof(Enemy).GetField("syncronization", flags).SetValue(enemy, 1f);
+                enemy.attackRate = 100f;
+                enemy.SpecialAttackRate = 0f;
+                enemy.ResetLastAction();
+            }
+        });
+        Session.Run("wait 4");
+        int throws = GameplayEventRecorder.Instance[Event.EnemyThrowShuriken];
+
+        Session.Run(() => enemies.First(e => e.IsVisible).OnTeamMateAttack());
+        Session.Run("wait 4");
+        Assert.Equal(throws + 1, GameplayEventRecorder.Instance[Event.EnemyThrowShuriken]);
+    }
+
+    [Fact]
     public void ShurikensPassingCloseByGiveDodgeScoreAndBulletTime()
     {
         Player player = StartRound();
@@ -237,7 +263,13 @@ public class PlayerTests
         touch(new Vector2(100, 100), TouchPhase.Ended);
         touch(new Vector2(100, 100), TouchPhase.Began);
         touch(new Vector2(100, 160), TouchPhase.Ended);
+        // A cancelled touch leaves nothing behind for the next one.
+        touch(new Vector2(100, 100), TouchPhase.Began);
+        touch(new Vector2(100, 100), TouchPhase.Canceled);
+        EngineLoop.Run(1f);
+        touch(new Vector2(400, 100), TouchPhase.Began);
+        touch(new Vector2(400, 100), TouchPhase.Ended);
 
-        Assert.Equal("tap double tap swipe ", seen);
+        Assert.Equal("tap double tap swipe tap ", seen);
     }
 }

@@ -98,6 +98,19 @@ public class TutorialTests
     }
 
     [Fact]
+    public void AMessageShownBeforeTheLastOnesButtonDelayKeepsItsButtonHidden()
+    {
+        Session.StartLevel("Story 1", extraLife: 100f);
+        var hud = (TutorialHud)UnityEngine.Object.FindObjectOfType(typeof(TutorialHud));
+        Session.Run(() =>
+        {
+            hud.ShowMessage(TutorialHud.MenuPos.Bottom, "First", () => { });
+            hud.ShowMessage(TutorialHud.MenuPos.Bottom, "Second", () => { }, false);
+        });
+        Assert.DoesNotContain("Bottom Message/Continue", Session.Run("wait 3", "show"));
+    }
+
+    [Fact]
     public void AQueuedSwipeThrowsAsFastAsAQuickSwipe()
     {
         Session.StartLevel("Story 1", extraLife: 100f);
