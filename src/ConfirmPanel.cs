@@ -49,8 +49,8 @@ public class ConfirmPanel : StaticUI {
 	}
 	
 	void OnDestroy() {
-		if(Instance != null)
-		    Destroy(Instance.gameObject);
+		if(_instance == this)
+		    Destroy(_instance.gameObject);
 		Resources.UnloadUnusedAssets();
 	}
 	

@@ -92,8 +92,8 @@ public class CreateSnapshot : StaticUI {
 		Camera camera = NGUITools.FindCameraForLayer(gameObject.layer);
 		UIRoot root = NGUITools.FindInParents<UIRoot>(gameObject);
         float ratio = 0;
-		// Integer division: for example 640 / 320 gives 2, but 768 / 320 gives 2 rather than 2.4.
-		ratio = camera.pixelHeight / root.activeHeight;
+		// Screen pixels per UI unit: for example 640 / 320 gives 2, and 768 / 320 gives 2.4.
+		ratio = (float)camera.pixelHeight / root.activeHeight;
 			
 		// ReadPixels needs the frame to be fully rendered, so the read waits for the end of the
 		// frame.

@@ -318,7 +318,7 @@ public class FacebookFacade {
 		CheckWritePermissions((canWrite) => {
 			if(canWrite) {					
 				WWWForm wwwForm = new WWWForm();
-				wwwForm.AddField("message", "My Ninja Chaos stats. Get the game here https://itunes.apple.com/au/app/ninja-chaos/id537565945");
+				wwwForm.AddField("message", message + "Get the game here https://itunes.apple.com/au/app/ninja-chaos/id537565945");
 				wwwForm.AddBinaryData("picture", bytes);
 				FB.API("me/photos", HttpMethod.POST, (fbResult) => {
 					if(string.IsNullOrEmpty(fbResult.Error)) {

@@ -69,13 +69,12 @@ public static class GameCentreManager
 	
 	public static void ReportAchievements(Achievements ach, System.Action onDone = null)
 	{
-		// Metadata is read before sign-in finishes, so it may be stale when the callback runs.
-		var achievemetadatas = PlayGameServices.getAllAchievementMetadata();
-		
 		Authenticate(delegate(bool authenticated) 
 		{
 			if (authenticated)
 			{
+				// Metadata is read once signed in, so it is current.
+				var achievemetadatas = PlayGameServices.getAllAchievementMetadata();
 				var basePath = ach.AS.achievementBase;
 				foreach(var achievement in ach.AS.achievements)
 				{
@@ -168,6 +167,10 @@ public static class GameCentreManager
 						onLoaded(false, null);
 					}
 				});
+			}
+			else
+			{
+				onLoaded(false, null);
 			}
 		});
 	}

@@ -62,11 +62,10 @@ public class GameModePanel : StaticUI {
 	
 	void OnDestroy()
 	{
-		// Reading Instance here builds a fresh panel if _instance is already null, so destroying
-		// the panel can create and destroy another one.
-		if (Instance != null)
+		// Only the instance's own object goes; no fresh panel is built just to be destroyed.
+		if (_instance == this)
 		{
-			Destroy(Instance.gameObject);
+			Destroy(_instance.gameObject);
 		}
 		Resources.UnloadUnusedAssets();
 	}

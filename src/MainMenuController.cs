@@ -118,7 +118,7 @@ public class MainMenuController : BaseMenuController {
 								// skip the download.
 								FacebookFacade.GetPicForID(opponentID, (tex) =>
 									{
-										FacebookFacade.picCache.Add(opponentID, tex);
+										FacebookFacade.picCache[opponentID] = tex;
 										UIAlert.Instance.ShowAlert(alertText, tex);
 									}
 								);

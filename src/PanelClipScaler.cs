@@ -54,8 +54,8 @@ public class PanelClipScaler : MonoBehaviour
 	private void Update()
 	{
 		// Outside play mode it refreshes every frame so the editor preview follows resolution
-		// changes.
-		if (!Application.isPlaying)
+		// changes; as in Init, only under a UIRoot.
+		if (!Application.isPlaying && root != null)
 		{
 			Refresh();
 		}

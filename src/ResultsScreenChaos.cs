@@ -27,7 +27,7 @@ public class ResultsScreenChaos : ResultsScreen
         if (record == null)
         {
             record = new GameState.LevelRecord();
-            // A new record gets its level name only if the score beats its initial maxScore.
+            record.levelName = LevelSelectController.lastLevelName;
             records.Add(record);
         }
 

@@ -39,14 +39,14 @@ public class ResultsScreenStory : ResultsScreen
             levels.Add(thisLevel);
         }
 
-        // The record is replaced only when this run lasted at least as long as the stored time, so
-        // score follows the longer run, not the higher score.
+        // The time is replaced only when this run lasted at least as long as the stored time; the
+        // score keeps the best of all runs.
         if (GameParameters.Instance.outParameters.time >= thisLevel.levelTime)
         {
             thisLevel.levelTime = GameParameters.Instance.outParameters.time;
             thisLevel.levelName = LevelSelectController.lastLevelName;
-            thisLevel.maxScore = GameParameters.Instance.outParameters.scoreGet;
         }
+        thisLevel.maxScore = Mathf.Max(thisLevel.maxScore, GameParameters.Instance.outParameters.scoreGet);
 
         if (GameParameters.Instance.outParameters.win)
         {

@@ -284,12 +284,12 @@ public class ScoreController : BaseMenuController
 
     void LoadLeaderboards(IScore[] scores)
     {
-        if (cachedScores != null)
+        if (scores == null && cachedScores != null)
         {
             GenerateLeaderboardList(cachedProfiles, cachedScores);
             return;
         }
-        // Only the first call stores scores. The user id list is built but not used.
+        // Fresh scores replace the stored ones. The user id list is built but not used.
         cachedScores = scores;
 
         List<string> userIDs = new List<string>();
@@ -488,9 +488,9 @@ public class ScoreController : BaseMenuController
 					else
 					{
 						FacebookFacade.GetPicForID(userid, (tex) => {
-							// Dictionary.Add throws if the same id is fetched twice before the
-							// first fetch completes, for example when the list repeats an id.
-							FacebookFacade.picCache.Add(userid, tex);
+							// A second fetch of the same id, for example when the list repeats
+							// it, replaces the first picture.
+							FacebookFacade.picCache[userid] = tex;
 							
 							// The row may have been destroyed by ClearList before the picture
 							// arrives.

@@ -17,6 +17,7 @@ public class StatsController : MonoBehaviour {
 	UIButtonMessage shareButton;
 
 	MainMenuController _controller;
+	string _template;
 
 	public void Init(MainMenuController controller)
 	{
@@ -24,8 +25,9 @@ public class StatsController : MonoBehaviour {
 		GameState gameState = UserSession.Instance.GameState;
 		PlayerStatistics stats = gameState.Statistics;
 		// The label's own text is the format template, holding placeholders 0 to 5 in the order of
-		// the arguments.
-		labelStats.text = string.Format(labelStats.text, 
+		// the arguments. It is kept from the first call, so a later Init fills it again.
+		if (_template == null) _template = labelStats.text;
+		labelStats.text = string.Format(_template, 
 		                                stats.score,
 		                                GameUtil.FormatTime(stats.totalGameTime),
 		                                stats.numOfEnemyKilled,

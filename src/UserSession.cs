@@ -68,9 +68,15 @@ public class UserSession {
                 _gameState.adPurchasedInitialized = true;
                 _gameState.adPurchased = false;
             }
-            
+        }
+        catch (Exception e) { }
+        // Each key loads on its own, so one that fails to parse leaves the others loaded.
+        try {
             if (CheckKey<GameParameters.InParameters>())
                 GameParameters.Instance.inParameters = JsonMapper.ToObject<GameParameters.InParameters>(PlayerPrefs.GetString(ClassKey<GameParameters.InParameters>()));
+        }
+        catch (Exception e) { }
+        try {
             if (CheckKey<List<Achievements.AchievementProgress>>()) {
                 Achievements.Instance.AchievementsProgress = JsonMapper.ToObject<List<Achievements.AchievementProgress>>(PlayerPrefs.GetString(ClassKey<List<Achievements.AchievementProgress>>()));
             }

@@ -12,6 +12,8 @@ public class RoundTests
         Session.StartLevel("Story 1", extraLife: 100f);
         Assert.Contains("Panel Blocker(Clone)/Loader/Label: Get Ready...", Session.Run("wait 0.2", "show"));
         Assert.Contains("Start Message/Ready: Survive 30 seconds!", Session.Run("wait 1", "show"));
+        // A stored shorter run with a better score keeps its score; the longer run takes the time.
+        UserSession.Instance.GameState.LevelRecords.Add(new GameState.LevelRecord { levelName = "Story 1", levelTime = 10f, maxScore = 1000000 });
 
         string results = Session.Run("wait 35", "show");
 
@@ -20,6 +22,7 @@ public class RoundTests
         Assert.Contains("Story Results/Next/Label: Next", results);
         GameState state = UserSession.Instance.GameState;
         Assert.Equal(30f, state.LevelRecords.Single(r => r.levelName == "Story 1").levelTime, 0);
+        Assert.Equal(1000000, state.LevelRecords.Single(r => r.levelName == "Story 1").maxScore);
         Assert.Contains("Story 2", state.UnlockedLevels);
         Assert.True(GameParameters.Instance.outParameters.win);
         Assert.Contains("\"Story 2\"", PlayerPrefs.GetString("UserInfo.GameState"));

@@ -26,6 +26,14 @@ public class SaveAndPanelTests
         Assert.Equal(5000, loaded.GameState.TopScores[0].score);
         Assert.Equal(2, GameParameters.Instance.inParameters.selectedPlayer);
         Assert.Equal(5.0, Achievements.Instance["KN"].progress);
+
+        // A game state that no longer parses still leaves the parameters and achievements loaded.
+        PlayerPrefs.SetString("UserInfo." + typeof(GameState), "{\"coins\":");
+        GameParameters.Instance.inParameters = new GameParameters.InParameters();
+        Achievements.Instance.AchievementsProgress = new List<Achievements.AchievementProgress>();
+        new UserSession();
+        Assert.Equal(2, GameParameters.Instance.inParameters.selectedPlayer);
+        Assert.Equal(5.0, Achievements.Instance["KN"].progress);
     }
 
     [Fact]

@@ -89,6 +89,10 @@ public class ScoreTests
             "press Scores", "wait 1", "press Leaderboards", "press World", "show");
         Assert.Contains("Score Item(Clone)/Name: 1. Player", world);
         Assert.Contains(string.Format("Score Item(Clone)/Score: {0:n0}", score), world);
+
+        // Opened again after a better score, the board shows the fresh list.
+        PlayGameServices.submitScore(AppInfo.LeaderBoard, score + 1000);
+        Assert.Contains(string.Format("Score Item(Clone)/Score: {0:n0}", score + 1000), Session.Run("press Leaderboards", "press World", "show"));
     }
 
     [Fact]
