@@ -151,6 +151,10 @@ public class PlayerTests
                 enemy.ResetLastAction();
             }
         });
+        // An attack that was running sets its own wait when it ends, so the waits are reset once no enemy is in one.
+        var inAttack = typeof(Enemy).GetField("_inAttack", flags);
+        Assert.True(Session.Until(() => enemies.All(e => !(bool)inAttack.GetValue(e)), 10f, interval: 0.05f));
+        Session.Run(() => { foreach (Enemy enemy in enemies) enemy.ResetLastAction(); });
         Session.Run("wait 4");
         int throws = GameplayEventRecorder.Instance[Event.EnemyThrowShuriken];
 
