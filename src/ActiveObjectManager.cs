@@ -92,7 +92,7 @@ public class ActiveObjectManager : PreloadObject
     /// </summary>
     public string GetShurikenModelKey(Shuriken.ShurikenType shurikenType)
     {
-        var item = Array.Find(shurikenPrefabs, item1 => item1.shurikenType == shurikenType);
+        var item = Array.Find(shurikenPrefabs, prefab => prefab.shurikenType == shurikenType);
 
         return item != null ? item.modelKey : string.Empty;
     }

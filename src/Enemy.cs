@@ -147,7 +147,7 @@ public class Enemy : MonoBehaviour {
         // Coins come after OnEnemyKilled and the destroy callback, and only for player kills
         // outside the tutorial, since Init clears spawnCoinsWhenKilled for tutorial levels.
         if (killedByPlayer && spawnCoinsWhenKilled) {
-            _gameManager.SpawnCoins(coinMulitply, cachedTransform.position, Coin.CoinSpawnMethod.SeekPlayer);
+            _gameManager.SpawnCoins(coinMultiply, cachedTransform.position, Coin.CoinSpawnMethod.SeekPlayer);
         }
     }
     
@@ -214,7 +214,7 @@ public class Enemy : MonoBehaviour {
         Ramen prefab = _gameManager.AoMgr.RamenPrefab;
 
         Transform attackTrans = this._attackHand.transform;
-        Transform playetTrans = this._player.transform;
+        Transform playerTrans = this._player.transform;
         // play anim
         _anim.Play(attackAnimation);
         _anim.CrossFadeQueued(attackAnimationIdle, 0.1f);
@@ -223,7 +223,7 @@ public class Enemy : MonoBehaviour {
         if (!_fixedThrow) {
             // The aim point is 2 units above the player's origin, unless the spawn point fixes the
             // throw direction.
-            Vector3 target = playetTrans.position + Vector3.up * 2;
+            Vector3 target = playerTrans.position + Vector3.up * 2;
             direction = target - this._attackHand.transform.position;
         }
         Ramen ramenInstance = Instantiate(prefab, attackTrans.position, Quaternion.LookRotation(direction)) as Ramen;
@@ -282,11 +282,11 @@ public class Enemy : MonoBehaviour {
     /// </summary>
     IEnumerator Align() {
         var attackTrans = _attackHand.transform;
-        var playetTrans = _player.transform;
+        var playerTrans = _player.transform;
         var cachedTransform = transform;
         while (true) {
             if (_visibilityState.IsVisible && shouldAlign) {
-                Vector3 target = playetTrans.position + Vector3.up * 3;
+                Vector3 target = playerTrans.position + Vector3.up * 3;
                 Vector3 direction2D = target - attackTrans.position;
                 direction2D.y = 0;
                 cachedTransform.forward = direction2D;
@@ -399,9 +399,9 @@ public class Enemy : MonoBehaviour {
         var angleOffset = specialAttackPower == EnemySpecialAttackPower.Level0 ? def.shotGunAngleInterval : 2 * def.shotGunAngleInterval;
 
         Transform attackTrans = this._attackHand.transform;
-        Transform playetTrans = this._player.transform;
+        Transform playerTrans = this._player.transform;
         // calculate direction 
-        Vector3 target = playetTrans.position;
+        Vector3 target = playerTrans.position;
         Vector3 direction = target - this._attackHand.transform.position;
         // play anim
         _anim.Play(attackAnimation);
@@ -445,12 +445,12 @@ public class Enemy : MonoBehaviour {
         var numOfBullet = specialAttackPower == EnemySpecialAttackPower.Level0 ? 3 : 5;
 
         Transform attackTrans = this._attackHand.transform;
-        Transform playetTrans = this._player.transform;
+        Transform playerTrans = this._player.transform;
         
         var iBullet = 0;
         while (iBullet < numOfBullet) {
             // calculate direction 
-            Vector3 target = playetTrans.position;
+            Vector3 target = playerTrans.position;
             Vector3 direction = target - this._attackHand.transform.position;
             // play anim
             _anim.Play(attackAnimation);
@@ -489,9 +489,9 @@ public class Enemy : MonoBehaviour {
         float scale = def.cannonScale;
 
         Transform attackTrans = this._attackHand.transform;
-        Transform playetTrans = this._player.transform;
+        Transform playerTrans = this._player.transform;
         // calculate direction 
-        Vector3 target = playetTrans.position;
+        Vector3 target = playerTrans.position;
         Vector3 direction = target - this._attackHand.transform.position;
         // play anim
         _anim.Play(attackAnimation);
@@ -649,6 +649,6 @@ public class Enemy : MonoBehaviour {
     /// <summary>
     /// This is static and shared by all enemies; it sets the coin count passed to SpawnCoins.
     /// </summary>
-    public static int coinMulitply = 1;
+    public static int coinMultiply = 1;
     #endregion
 }

@@ -136,16 +136,16 @@ public class FallingRoof : MonoBehaviour {
 		animation.Play ();
 		
 		float startTime = Time.time;
-		bool particleTriggled = false;
+		bool particleTriggered = false;
 		while (animation.isPlaying)
 		{
 			float timePlayed = Time.time - startTime;
 			// Progress of the fall from 0 to 1; past 0.6 the impact effect is spawned once.
-			float percentange =  timePlayed / animation[fallingAnimationName].length;	
+			float percentage =  timePlayed / animation[fallingAnimationName].length;	
 						
-			if(percentange > 0.6f && !particleTriggled)
+			if(percentage > 0.6f && !particleTriggered)
 			{
-				particleTriggled = true;
+				particleTriggered = true;
 				_gameManager.ParticleManager.CreateEffect(ParticleManager.ParticleType.FallingRoofHitGround, 
 				                                          this.fallingRoofCollider.transform.position,
 				                                          Quaternion.identity);
@@ -154,7 +154,7 @@ public class FallingRoof : MonoBehaviour {
 			// Shadow grows from initShadowSize to finalShadowSize as the roof approaches the
 			// floor.
 			_gameManager.ShadowRenderer.SetPosFloor (this.transform.position, 
-			                                         Mathf.Lerp(initShadowSize, finalShadowSize, percentange));
+			                                         Mathf.Lerp(initShadowSize, finalShadowSize, percentage));
 			
 			yield return new WaitForEndOfFrame ();
 		}

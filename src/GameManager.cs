@@ -169,7 +169,7 @@ public class GameManager : PreloadObject
         Destroy(enemy.gameObject);
     }
 
-    public void Damage(Vector3 pos, float radius, Player.WeaponType type, Player threatedPlayer, float damage)
+    public void Damage(Vector3 pos, float radius, Player.WeaponType type, Player threatenedPlayer, float damage)
     {
         // Damage reaches the player only inside the radius and only while the player is not
         // invincible.
@@ -385,12 +385,12 @@ public class GameManager : PreloadObject
             Shurikens.RemoveAll(delegate(Shuriken shuriken) { return shuriken == null; });
 
             // destroy hiding far enemy
-            bool allEnemyInvicible = true;
+            bool allEnemiesInvisible = true;
             foreach(Enemy enemy in Enemies)
             {
                 if (enemy.IsVisible)
                 {
-                    allEnemyInvicible = false;
+                    allEnemiesInvisible = false;
                     break;
                 }
             }
@@ -398,21 +398,21 @@ public class GameManager : PreloadObject
             // When no enemy is visible and the player is not in the Special state, the farthest
             // enemy is removed, one per frame. This frees a slot under MaxEnemyNum so a new enemy
             // can spawn nearer the player.
-            if (allEnemyInvicible && !player.StateMachine.IsInState(Player.State.Special) && Enemies.Count > 0)
+            if (allEnemiesInvisible && !player.StateMachine.IsInState(Player.State.Special) && Enemies.Count > 0)
             {
                 float maxDistance = float.MinValue;
-                int farestIndex = 0;
+                int farthestIndex = 0;
                 for (int i = 0; i < Enemies.Count; i++)
                 {
                     float distance = Vector3.Distance(Enemies[i].cachedTransform.position, player.cachedTransform.position);
                     if (distance > maxDistance)
                     {
                         maxDistance = distance;
-                        farestIndex = i;
+                        farthestIndex = i;
                     }
                 }
 
-                Enemies[farestIndex].DestroyEnemy(false);
+                Enemies[farthestIndex].DestroyEnemy(false);
             }
 
             yield return new WaitForEndOfFrame();

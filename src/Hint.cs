@@ -51,7 +51,7 @@ public class Hint : MonoBehaviour
     [SerializeField]
     private MenuText _menuText;
 
-    private int _dodgePreformed = 0;
+    private int _dodgePerformed = 0;
 
     private int _jumpPerformed = 0;
 
@@ -84,7 +84,7 @@ public class Hint : MonoBehaviour
                     hist.Reset();
                 }
 
-                _dodgePreformed = 0;
+                _dodgePerformed = 0;
                 _jumpPerformed = 0;
             }
         }
@@ -100,7 +100,7 @@ public class Hint : MonoBehaviour
         _hintHistory[HintType.SuperMove] = new HintHistory();
         _hintQueue = new List<HintType>();
         
-        _dodgePreformed = 0;
+        _dodgePerformed = 0;
         _jumpPerformed = 0;
 
         // These handlers are added on every Init; each performed action counts toward the hint's
@@ -127,7 +127,7 @@ public class Hint : MonoBehaviour
             OnHintAction(HintType.DoubleTap);
             OnHintAction(HintType.SingleTap);
 
-            _dodgePreformed++;
+            _dodgePerformed++;
         };
 
         _gameManager.Player.onAttack += delegate()
@@ -138,7 +138,7 @@ public class Hint : MonoBehaviour
         _gameManager.Player.onStrafe += delegate()
         {
             OnHintAction(HintType.SingleTap);
-            _dodgePreformed++;
+            _dodgePerformed++;
         };
 
         _gameManager.Player.onSuperMove += delegate()
@@ -262,7 +262,7 @@ public class Hint : MonoBehaviour
                             // dodge or strafe hint at the bottom left or right, at 0.25 or 0.75 of
                             // the width; otherwise the jump hint is shown at the top, at 0.2, 0.5
                             // or 0.8 of the width.
-                            if (_jumpPerformed >= _dodgePreformed)
+                            if (_jumpPerformed >= _dodgePerformed)
                             {
                                 screenPos = new Vector3((0.25f + Random.Range(0, 2) * 0.5f) * Screen.width, Screen.height * 0.25f, 0);
                                 _tutorialHud.ShowPopup(_menuText.hintDodge, _messageWait);
@@ -276,7 +276,7 @@ public class Hint : MonoBehaviour
                             yield return new WaitForSeconds(_messageWait);
                             break;
                         case HintType.SingleTap:
-                            if (_jumpPerformed >= _dodgePreformed)
+                            if (_jumpPerformed >= _dodgePerformed)
                             {
                                  screenPos = new Vector3((0.25f + Random.Range(0, 2) * 0.5f) * Screen.width, Screen.height * 0.25f, 0);
                                  _tutorialHud.ShowPopup(_menuText.hintStrafe, _messageWait);

@@ -9,7 +9,7 @@ public class ItemDoubleCoin : BonusItem
 	/// </summary>
 	protected override void OnStartBonus()
 	{
-		Enemy.coinMulitply = 2;
+		Enemy.coinMultiply = 2;
 		_gameManager.InGameHUD.DoubleCoinEffect.SetActive(true);
 	}
 
@@ -18,7 +18,7 @@ public class ItemDoubleCoin : BonusItem
 	/// </summary>
 	protected override void OnStopBonus()
 	{
-		Enemy.coinMulitply = 1;
+		Enemy.coinMultiply = 1;
         if (_gameManager != null)
         {
             if (_gameManager.InGameHUD != null)
@@ -28,6 +28,6 @@ public class ItemDoubleCoin : BonusItem
 
 	protected override void OnUpdateBonus(float timeLeft)
 	{
-		Enemy.coinMulitply = 2;
+		Enemy.coinMultiply = 2;
 	}
 }

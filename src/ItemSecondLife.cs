@@ -6,7 +6,7 @@ public class ItemSecondLife : BonusItem
 	{
 		// Adds one restart, capped at 5; there is nothing to undo when it ends.
 		GameParameters.Instance.inParameters.numOfRestart += 1;
-		GameParameters.Instance.inParameters.numOfRestart = Mathf.Clamp(GameParameters.Instance.inParameters.numOfRestart, 0, 5);
+		GameParameters.Instance.inParameters.numOfRestart = Mathf.Clamp(GameParameters.Instance.inParameters.numOfRestart, 0, GameParameters.maxRestart);
 	}
 
 	protected override void OnStopBonus()

@@ -5,7 +5,7 @@ using Stateless;
 /// <summary>
 /// One pooled kangaroo driven by a Stateless machine: Init -&gt; Enter (hop in) -&gt; Wait (face
 /// player, maybe punch) -&gt; either ReEnter for another hop, Punch, or Exit back to Init. The
-/// spawner restarts it through KnagarooMove.
+/// spawner restarts it through KangarooMove.
 /// </summary>
 public class Kangaroo : MonoBehaviour
 {
@@ -26,7 +26,7 @@ public class Kangaroo : MonoBehaviour
     private Transform _footTransform;
 
     /// <summary>
-    /// Created in Start, so KnagarooMove must not be called before this object's Start has run.
+    /// Created in Start, so KangarooMove must not be called before this object's Start has run.
     /// </summary>
     private StateMachine<State, Trigger> _stateMachine;
 
@@ -78,7 +78,7 @@ public class Kangaroo : MonoBehaviour
     private const string JUMP_TO_IDLE = "jump to idle";
 	protected void Start()
     {
-        // Hidden until KnagarooMove shows it; every path back to Init hides it again.
+        // Hidden until KangarooMove shows it; every path back to Init hides it again.
         GetComponentInChildren<Renderer>().enabled = false;
         ConfigStateMachine();
 
@@ -117,7 +117,7 @@ public class Kangaroo : MonoBehaviour
         _stateMachine.Configure(State.Wait)
             .OnEntry(() =>
             {
-                // trun around
+                // turn around
                 Vector2 toPlayer = (_gameManager.Player.cachedTransform.position - transform.position).normalized;
                 if (Vector3.Angle(transform.forward, toPlayer) > 90.0f)
                 {
@@ -296,7 +296,7 @@ public class Kangaroo : MonoBehaviour
         }
     }
 
-    public void KnagarooMove()
+    public void KangarooMove()
     {
         animation.Play(JUMP);
 

@@ -22,7 +22,7 @@ public class KangarooSpawner : GameManagable
 
     public class KangarooInfo
     {
-        public Kangaroo knagarooInstance;
+        public Kangaroo kangarooInstance;
         public float timeLastActiveTime;
         public float delay;
         public bool active;
@@ -51,49 +51,49 @@ public class KangarooSpawner : GameManagable
         {
             // Slots with an index below count are kept active. Any extra above the pool size made
             // in Start is ignored.
-            int currentKnagarooCount = count;
+            int currentKangarooCount = count;
             for (int iKangarooIndex = 0; iKangarooIndex < _kangarooInfos.Count; iKangarooIndex++)
             {
-                KangarooInfo knagarooInfo = _kangarooInfos[iKangarooIndex];
+                KangarooInfo kangarooInfo = _kangarooInfos[iKangarooIndex];
                 if (delay == 0)
                 {
-                    knagarooInfo.active = false;
+                    kangarooInfo.active = false;
                 }
-                else if (iKangarooIndex < currentKnagarooCount)
+                else if (iKangarooIndex < currentKangarooCount)
                 {
-                    if (!knagarooInfo.active)
+                    if (!kangarooInfo.active)
                     {
-                        knagarooInfo.active = true;
-                        knagarooInfo.timeLastActiveTime = Time.time;
+                        kangarooInfo.active = true;
+                        kangarooInfo.timeLastActiveTime = Time.time;
                         // The first appearance of a newly active slot comes after a random time
                         // between delay and twice delay.
-                        knagarooInfo.delay = Random.Range(delay, delay * 2);
+                        kangarooInfo.delay = Random.Range(delay, delay * 2);
                     }
                 }
                 else
                 {
-                    knagarooInfo.active = false;
+                    kangarooInfo.active = false;
                 }
             }
 
             for (int iKangarooIndex = 0; iKangarooIndex < _kangarooInfos.Count; iKangarooIndex++)
             {
-                KangarooInfo knagarooInfo = _kangarooInfos[iKangarooIndex];
-                if (knagarooInfo.active)
+                KangarooInfo kangarooInfo = _kangarooInfos[iKangarooIndex];
+                if (kangarooInfo.active)
                 {
                     // Each kangaroo refreshes timeLastActiveTime while it is on stage, so this
                     // timer only runs while it is idle and it is never restarted mid-run.
-                    if (Time.time - knagarooInfo.timeLastActiveTime > knagarooInfo.delay)
+                    if (Time.time - kangarooInfo.timeLastActiveTime > kangarooInfo.delay)
                     {
                         // Picks a side at random so kangaroos come in from either end.
                         bool switchPos = Random.Range(0.0f, 1.0f) > 0.5f ? true : false;
-                        knagarooInfo.knagarooInstance.startPosition = switchPos ? endPosition : startPosition;
-                        knagarooInfo.knagarooInstance.endPosition = switchPos ? startPosition : endPosition;
+                        kangarooInfo.kangarooInstance.startPosition = switchPos ? endPosition : startPosition;
+                        kangarooInfo.kangarooInstance.endPosition = switchPos ? startPosition : endPosition;
 
-                        knagarooInfo.knagarooInstance.KnagarooMove();
+                        kangarooInfo.kangarooInstance.KangarooMove();
 
-                        knagarooInfo.timeLastActiveTime = Time.time;
-                        knagarooInfo.delay = Random.Range(delay, delay * 2);
+                        kangarooInfo.timeLastActiveTime = Time.time;
+                        kangarooInfo.delay = Random.Range(delay, delay * 2);
                     }
                 }
             }
@@ -119,9 +119,9 @@ public class KangarooSpawner : GameManagable
         for (int i = 0; i < count; i++)
         {
             KangarooInfo info = new KangarooInfo();
-            info.knagarooInstance = Instantiate(kangarooPrefab) as Kangaroo;
-            info.knagarooInstance.gameManager = _gameManager;
-            info.knagarooInstance.info = info;
+            info.kangarooInstance = Instantiate(kangarooPrefab) as Kangaroo;
+            info.kangarooInstance.gameManager = _gameManager;
+            info.kangarooInstance.info = info;
             info.active = false;
             _kangarooInfos.Add(info);
         }

@@ -29,7 +29,7 @@ public class LevelDefinition : ScriptableObject {
     /// <summary>
     /// Valid only with at least one stage and a first stage of exactly zero length.
     /// </summary>
-    public bool IsVaild() {
+    public bool IsValid() {
         if (valueInfos == null || valueInfos.Length == 0) {
             return false;
         }

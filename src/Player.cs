@@ -919,9 +919,9 @@ public class Player : MonoBehaviour {
 
         // deadZoneWidth is a half-width; with 0.1333 on a 1080 wide screen the centre band is
         // about 540 +/- 144.
-        var deadZoneWidth = (float)Screen.width * deadZonePercentage;
-        var middleX = (float)Screen.width * .5f;
-        var middleY = (float)Screen.height * .5f;
+        var deadZoneWidth = Screen.width * deadZonePercentage;
+        var middleX = Screen.width * .5f;
+        var middleY = Screen.height * .5f;
 
         // Taps in the corner band, below safeBoundPercentage.y of the height and right of 1 -
         // safeBoundPercentage.x of the width, are dropped; with defaults on 1000x1000 that is y <
@@ -1150,12 +1150,12 @@ public class Player : MonoBehaviour {
                     candidateTargets.Add(new CandidateTarget(enemy.cachedTransform, 1));       // should use check from every enemy is on screen
             }
 
-            var swipeDiretion = deltaPos.normalized;
+            var swipeDirection = deltaPos.normalized;
 
             // Any target more than 30 degrees off the swipe direction on screen is dropped, so a
             // swipe with no target in that cone throws straight along the swipe instead of locking
             // on.
-            candidateTargets.RemoveAll(x => CalculateAngleError(playerSSPos, swipeDiretion, x.target) > 30f);
+            candidateTargets.RemoveAll(x => CalculateAngleError(playerSSPos, swipeDirection, x.target) > 30f);
 
             if (candidateTargets.Count > 0) {
                 // Candidates sort by ascending priority first, so a lower priority number wins
@@ -1165,7 +1165,7 @@ public class Player : MonoBehaviour {
                     if (x.priority != y.priority) {
                         return x.priority.CompareTo(y.priority);
                     } else {
-                        return CalculateAngleError(playerSSPos, swipeDiretion, x.target).CompareTo(CalculateAngleError(playerSSPos, swipeDiretion, y.target));
+                        return CalculateAngleError(playerSSPos, swipeDirection, x.target).CompareTo(CalculateAngleError(playerSSPos, swipeDirection, y.target));
                     }
                 });
                 

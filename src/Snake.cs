@@ -49,7 +49,7 @@ public class Snake : MonoBehaviour
 		float moveDistance = 0;
         
         bool hitPlayer = false;
-        bool bitAnimPlayed = false;
+        bool biteAnimPlayed = false;
 		while (moveDistance < totalDistance)
         {
             moveDistance += moveSpeed * Time.deltaTime;
@@ -64,11 +64,11 @@ public class Snake : MonoBehaviour
                 // always passes; only the height check under 2 units and the one-bite-per-pass
                 // flag filter.
                 if (Mathf.Abs((transform.position - _gameManager.Player.cachedTransform.position).y) < 2 && 
-                    !bitAnimPlayed && Vector3.Angle(direction, distancePlayer) < 180)
+                    !biteAnimPlayed && Vector3.Angle(direction, distancePlayer) < 180)
                 {
 					animation.CrossFade(biteAnim, 0.1f);
 					animation.CrossFadeQueued(moveAnim, 0.1f, QueueMode.CompleteOthers);
-					bitAnimPlayed = true;
+					biteAnimPlayed = true;
                 }
             }
 

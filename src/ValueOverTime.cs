@@ -17,7 +17,7 @@ public class ValueOverTime : ScriptableObject
 	/// <summary>
 	/// Valid only when non-empty, starting at 0 and strictly increasing.
 	/// </summary>
-	public bool IsVaild()
+	public bool IsValid()
 	{
 		if (valueInfos == null || valueInfos.Length == 0) return false;
 		
@@ -35,7 +35,7 @@ public class ValueOverTime : ScriptableObject
 	}
 	
 	/// <summary>
-	/// Expects IsVaild to hold; an empty array throws. Times before 0 fall through to the last
+	/// Expects IsValid to hold; an empty array throws. Times before 0 fall through to the last
 	/// value, as do times after the final start.
 	/// </summary>
 	public float GetValue(float time)

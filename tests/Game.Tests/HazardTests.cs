@@ -124,7 +124,7 @@ public class HazardTests
         BonusItem item = (BonusItem)Object.FindObjectOfType(typeof(BonusItem));
         Assert.Equal(BonusItem.targetTransform, item.transform.parent);
         Session.Run("wait 1.5");
-        Assert.True(Enemy.coinMulitply == 2 || ScoreTracker.scoreMultiply == 2 || Manager.Player.invincible || GameParameters.Instance.inParameters.numOfRestart == 1);
+        Assert.True(Enemy.coinMultiply == 2 || ScoreTracker.scoreMultiply == 2 || Manager.Player.invincible || GameParameters.Instance.inParameters.numOfRestart == 1);
     }
 
     [Fact]

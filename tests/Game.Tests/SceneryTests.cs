@@ -33,15 +33,15 @@ public class SceneryTests
             new ValueOverTime.ValueInfo { startTime = 10f, value = 2f },
             new ValueOverTime.ValueInfo { startTime = 30f, value = 5f } } };
 
-        Assert.True(steps.IsVaild());
+        Assert.True(steps.IsValid());
         Assert.Equal(new[] { 1f, 1f, 2f, 5f, 5f }, new[] { 0f, 9.9f, 10f, 30f, 100f }.Select(steps.GetValue));
 
         steps.valueInfos[0].startTime = 1f;
-        Assert.False(steps.IsVaild());
+        Assert.False(steps.IsValid());
         steps.valueInfos[0].startTime = 0f;
         steps.valueInfos[2].startTime = 10f;
-        Assert.False(steps.IsVaild());
-        Assert.False(new ValueOverTime().IsVaild());
+        Assert.False(steps.IsValid());
+        Assert.False(new ValueOverTime().IsValid());
     }
 
     [Fact]
