@@ -24,7 +24,7 @@ public class AchievementItem : MonoBehaviour
 	/// Shows percent complete, capped at 100; e.g. progress 3 of 8 gives 37.5, rounded up to 38.
 	/// Achieved always shows 100.
 	/// </summary>
-	public void Setlabel(AchievementsSettings.Achievement setting, Achievements.AchievementProgress progress)
+	public void SetLabel(AchievementsSettings.Achievement setting, Achievements.AchievementProgress progress)
 	{
 
 		float pct = 0;

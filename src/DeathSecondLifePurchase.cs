@@ -68,7 +68,7 @@ public class DeathSecondLifePurchase {
     protected static void PurchaseDialog(GameManager gameManager) {
         if (secondLifeSkuInfo != null) {
             GameParameters.InParameters inParams = GameParameters.Instance.inParameters;
-            string productIdentify = InGamePurchase.Instance.storeParameter.InGameCoinProductIdentifier;
+            string productIdentifier = InGamePurchase.Instance.storeParameter.InGameCoinProductIdentifier;
             int secondLifeNum = InGamePurchase.Instance.storeParameter.secondLifePurchaseItemNumber;
             string text = string.Format(
                 gameManager.InGameHUD.menuText.purchaseSecondLifeStoreText, 
@@ -79,10 +79,10 @@ public class DeathSecondLifePurchase {
                 text,
                 () => {
                     InGamePurchase.Instance.PurchaseProduct(
-                        productIdentify,
+                        productIdentifier,
                         (purchase) => {
                             InGamePurchase.Instance.ConsumeProduct(
-                                productIdentify, 
+                                productIdentifier, 
                                 (consume) => {
                                     inParams.numOfRestart += secondLifeNum ;
                                     gameManager.GameFlow.StateMachine.Fire<bool>(gameManager.GameFlow.SecondChanceTrigger, false);

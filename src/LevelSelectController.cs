@@ -160,9 +160,9 @@ public partial class LevelSelectController : BaseMenuController
     {
         // Union removes duplicate description objects before names are taken. The list is cleared
         // before adding, so it holds exactly these names.
-        var allLevels = from levelItemDesciption
+        var allLevels = from levelItemDescription
                         in storyLevelsDesc.levelDescriptions.Union(survialLevelsDesc.levelDescriptions).ToList()
-                        select levelItemDesciption.name;
+                        select levelItemDescription.name;
 
         UserSession.Instance.GameState.UnlockedLevels.Clear();
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using FacebookMiniJSON.Deserializer;
+using Facebook.MiniJSON;
 
 /// <summary>
 /// Main menu: coin balance display, leaderboard sign-in and the friend score alert.

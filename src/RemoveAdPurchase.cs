@@ -41,17 +41,17 @@ public class RemoveAdPurchase : MonoBehaviour
 	{
 		if (removeAdSkuInfo != null) {
 			
-			string productIdentify = InGamePurchase.Instance.storeParameter.RemoveAdProductIdentifier;
+			string productIdentifier = InGamePurchase.Instance.storeParameter.RemoveAdProductIdentifier;
 			
 			string description = string.Format(_menuText.purchaseRemoveAdText,removeAdSkuInfo.price);
 			
 			ConfirmPanel.Instance.ShowChoice(true,description,delegate() 
 			{
-				InGamePurchase.Instance.PurchaseProduct(productIdentify,delegate(GooglePurchase purchase) 
+				InGamePurchase.Instance.PurchaseProduct(productIdentifier,delegate(GooglePurchase purchase) 
 				{
 					// The purchase is consumed right after it succeeds; only after both steps is
 					// the flag set and saved.
-					InGamePurchase.Instance.ConsumeProduct(productIdentify,delegate(GooglePurchase consume) 
+					InGamePurchase.Instance.ConsumeProduct(productIdentifier,delegate(GooglePurchase consume) 
 					{
 						// Saving straight away keeps the purchase if the app closes afterwards.
 						UserSession.Instance.GameState.adPurchased = true;

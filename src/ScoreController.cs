@@ -277,7 +277,7 @@ public class ScoreController : BaseMenuController
 			Achievements.AchievementProgress data = achievements [achievement.name];
 
 			AchievementItem item = Instantiate(achievementItemPrefab) as AchievementItem;
-			item.Setlabel(achievement, data);
+			item.SetLabel(achievement, data);
 			Attach(item.gameObject);
 		}
 	}

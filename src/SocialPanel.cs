@@ -2,7 +2,7 @@ using UnityEngine;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine.SocialPlatforms;
-using FacebookMiniJSON.Deserializer;
+using Facebook.MiniJSON;
 
 /// <summary>
 /// Rewards sharing and rating once each, based on the hasShared and hasRated flags.

@@ -96,7 +96,7 @@ public class SocialScoreRanking : MonoBehaviour
         _cachedScore = Mathf.Max(_cachedScore, score);
         GameCentreManager.ReportAchievements(Achievements.Instance, () => { });
 
-        GameCentreManager.ReportScore((int)GameParameters.Instance.outParameters.scoreGet, () => { });
+        GameCentreManager.ReportScore(GameParameters.Instance.outParameters.scoreGet, () => { });
 
         this.scoreStatus.text = "Loading latest scores";
 
@@ -119,9 +119,9 @@ public class SocialScoreRanking : MonoBehaviour
                         }
                         else
                         {
-                            FacebookFacade.Login(loginSucess =>
+                            FacebookFacade.Login(loginSuccess =>
                             {
-                                if (loginSucess == true)
+                                if (loginSuccess == true)
                                 {
                                     PostScoreAndLoad();
                                 }

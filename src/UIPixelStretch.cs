@@ -27,10 +27,10 @@ public class UIPixelStretch : MonoBehaviour
 
     private void Update()
     {
-        float pixelPerlUnit = _root.activeHeight / _camera.pixelRect.height;
+        float unitsPerPixel = _root.activeHeight / _camera.pixelRect.height;
 
         Vector3 currentScale = transform.localScale;
-        currentScale.x = _camera.pixelWidth * pixelPerlUnit - _border.x;
+        currentScale.x = _camera.pixelWidth * unitsPerPixel - _border.x;
         transform.localScale = currentScale;
     }
 }
