@@ -203,23 +203,23 @@ public class Achievements
     protected void CheckAllAchievements()
     {
         bool notify = true;
-        for (int iachievementprogress = 0; iachievementprogress < AS.achievements.Length; iachievementprogress++)
+        for (int iachievement = 0; iachievement < AS.achievements.Length; iachievement++)
         {
-            if (iachievementprogress != AS.allachievementIndex)
+            if (iachievement != AS.allachievementIndex)
             {
-                AchievementsSettings.Achievement achievementprogress = AS.achievements[iachievementprogress];
-                if (AS.achievements[iachievementprogress] == null)
+                AchievementsSettings.Achievement achievement = AS.achievements[iachievement];
+                if (AS.achievements[iachievement] == null)
                 {
                     notify = false;
                     break;
                 }
-                AchievementProgress achievement = this[achievementprogress.name];
-                if (achievement == null)
+                AchievementProgress achievementprogress = this[achievement.name];
+                if (achievementprogress == null)
                 {
                     notify = false;
                     break;
                 }
-                if (!achievement.achieved)
+                if (!achievementprogress.achieved)
                 {
                     notify = false;
                     break;

@@ -131,8 +131,7 @@ public class BatchRenderer : MonoBehaviour
             count += def.mesh.vertexCount * def.poolSize;
         }
         // 65000 stays under Unity's 65535 vertex limit for one mesh using 16-bit indices.
-        var result = Mathf.CeilToInt(count/65000f);
-        return result;
+        return Mathf.CeilToInt(count/65000f);
     }
 
     protected void GeneratePool(params ModelDef[] modelDefs)

@@ -25,9 +25,9 @@ public class BluetoothHandlerPlayer : MonoBehaviour
    
     public void BlueToothDidRecieve (string message)
     {
-        if(OnRecieve != null)
+        if(OnReceive != null)
         {
-            OnRecieve(message);
+            OnReceive(message);
         }
     }
    
@@ -57,7 +57,7 @@ public class BluetoothHandlerPlayer : MonoBehaviour
     }
    
     public static string clientID;
-    public System.Action<string> OnRecieve;
+    public System.Action<string> OnReceive;
     public System.Action OnConnect;
     public System.Action OnDisconnect;
     public System.Action OnCancel;

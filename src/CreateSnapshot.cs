@@ -91,9 +91,8 @@ public class CreateSnapshot : StaticUI {
 		
 		Camera camera = NGUITools.FindCameraForLayer(gameObject.layer);
 		UIRoot root = NGUITools.FindInParents<UIRoot>(gameObject);
-        float ratio = 0;
 		// Screen pixels per UI unit: for example 640 / 320 gives 2, and 768 / 320 gives 2.4.
-		ratio = (float)camera.pixelHeight / root.activeHeight;
+		float ratio = (float)camera.pixelHeight / root.activeHeight;
 			
 		// ReadPixels needs the frame to be fully rendered, so the read waits for the end of the
 		// frame.
@@ -112,9 +111,9 @@ public class CreateSnapshot : StaticUI {
 		
 		Texture2D textureResized = new Texture2D(width, height, TextureFormat.RGB24, false);
 		// Bilinear sampling scales the capture back down to a fixed 480x320.
-		for (int i = 0; i < 480; i++) {
-			for (int j = 0; j < 320; j++) {
-				textureResized.SetPixel(i, j, texture.GetPixelBilinear((float)i  / 480, (float)j / 320));
+		for (int i = 0; i < width; i++) {
+			for (int j = 0; j < height; j++) {
+				textureResized.SetPixel(i, j, texture.GetPixelBilinear((float)i  / width, (float)j / height));
 			}
 		}
 		textureResized.Apply();

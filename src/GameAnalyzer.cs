@@ -158,7 +158,7 @@ public class GameAnalyzer : MonoBehaviour {
 				GUILayout.EndHorizontal();
 			}
 		}
-		buffer = string.Format("hit rate: {0}.",((float)_analyzeData.hitEnemy / (float)_analyzeData.fireShuriken).ToString("0.00"));
+		buffer = string.Format("hit rate: {0}.",((float)_analyzeData.hitEnemy / _analyzeData.fireShuriken).ToString("0.00"));
 		GUILayout.Label(buffer);
 
 		GUILayout.EndVertical();

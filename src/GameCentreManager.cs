@@ -74,8 +74,7 @@ public static class GameCentreManager
 			if (authenticated)
 			{
 				// Metadata is read once signed in, so it is current.
-				var achievemetadatas = PlayGameServices.getAllAchievementMetadata();
-				var basePath = ach.AS.achievementBase;
+				var achievementMetadatas = PlayGameServices.getAllAchievementMetadata();
 				foreach(var achievement in ach.AS.achievements)
 				{
 					var progress = ach[achievement.name];
@@ -90,12 +89,10 @@ public static class GameCentreManager
 						continue;
 					}
 					
-					var progesssName = basePath + "." + achievement.name;
-					
 					GPGAchievementMetadata foundMetadata = null;
-					for(int i = 0; i < achievemetadatas.Count; i++)
+					for(int i = 0; i < achievementMetadatas.Count; i++)
 					{
-						var metadata = achievemetadatas[i];
+						var metadata = achievementMetadatas[i];
 						Debug.Log(string.Format("Achievement: {0}. Num of steps: {1}. Total steps: {2}. Progress: {3}", metadata.name, metadata.numberOfSteps, metadata.completedSteps, metadata.progress));
 						
 						// No break, so the last matching metadata wins.

@@ -106,14 +106,13 @@ public class GameplayEventRecorderUI : MonoBehaviour
 				if (icon == null || !display) continue;
 				
 				float posX = 0.0f;
-				float posX1 = 0.0f;
 				// Each minute gets its own row; the seconds within the minute set the horizontal
 				// position, e.g. time 75 s lands on row 1 at a quarter of the width.
 				int countMinute = Mathf.FloorToInt(evt.time / 60.0f); 
 				posX = width *(evt.time - countMinute * 60.0f) / 60.0f;
 				float evtY = countMinute * 60.0f + posY;
 				// Shifted left by half the 30-pixel icon so the icon is centred on its time.
-				Rect evtRect = new Rect(posX1 + posX -15.0f, evtY, 30.0f, 30.0f);
+				Rect evtRect = new Rect(posX -15.0f, evtY, 30.0f, 30.0f);
 				GUI.DrawTexture(evtRect, icon);
 			}
 		}

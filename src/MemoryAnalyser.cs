@@ -101,8 +101,8 @@ public class MemoryAnalyser : MonoBehaviour {
 
         List<MeshMemoryInfo> meshMemoryInfoList = new List<MeshMemoryInfo>();
 
-        Mesh[] meshs = Resources.FindObjectsOfTypeAll(typeof(Mesh)) as Mesh[];
-        foreach (Mesh mesh in meshs) {
+        Mesh[] meshes = Resources.FindObjectsOfTypeAll(typeof(Mesh)) as Mesh[];
+        foreach (Mesh mesh in meshes) {
             MeshMemoryInfo meshMemoryInfo = new MeshMemoryInfo();
             // Reading vertices and triangles copies the arrays, so capturing can be slow with many
             // meshes.

@@ -32,13 +32,13 @@ public class NetworkClock
 
 	/// <summary>
 	/// Player 0 only answers pings. Any other player sends one and computes the offset from the
-	/// reply. Either way the previous OnRecieve handler is replaced.
+	/// reply. Either way the previous OnReceive handler is replaced.
 	/// </summary>
 	public void SyncClock(Action OnComplete, int player = 0)
 	{
 		if(player == 0)
 		{
-			BluetoothHandlerPlayer.Instance.OnRecieve = (msg) =>
+			BluetoothHandlerPlayer.Instance.OnReceive = (msg) =>
 			{
 				var packet = _packetMgr.DecodePacket(msg);
 				
@@ -59,7 +59,7 @@ public class NetworkClock
 		{
 			_sentTime = Time.realtimeSinceStartup;
 			_packetMgr.SendPacket("sync", JsonMapper.ToJson(new TimePacket { time = _sentTime} ));
-			BluetoothHandlerPlayer.Instance.OnRecieve = (msg) =>
+			BluetoothHandlerPlayer.Instance.OnReceive = (msg) =>
 			{
 				var packet = _packetMgr.DecodePacket(msg);
 				

@@ -11,7 +11,7 @@ public class BluetoothTests
         Session.Start();
         var packets = new PacketManager();
         var received = new List<PacketManager.WrappedPacket>();
-        BluetoothHandlerPlayer.Instance.OnRecieve = message => received.Add(packets.DecodePacket(message));
+        BluetoothHandlerPlayer.Instance.OnReceive = message => received.Add(packets.DecodePacket(message));
 
         packets.SendPacket("hello", "{\"level\":3}");
         packets.SendPacket("bye");
@@ -60,7 +60,7 @@ public class BluetoothTests
         var input = new InputManager(packets);
         Vector3 seenDelta = Vector3.zero;
         InputManager.SwipeInfo mirrored = null;
-        BluetoothHandlerPlayer.Instance.OnRecieve = message =>
+        BluetoothHandlerPlayer.Instance.OnReceive = message =>
         {
             var packet = packets.DecodePacket(message);
             if (packet.header == "OnSwipe") mirrored = InputManager.SwipeInfo.Unserialize(JsonMapper.ToObject<InputManager.SwipeInfo.Packet>(packet.data));
