@@ -196,12 +196,12 @@ public class BirdSpawner : GameManagable {
 		Destroy(transBird.gameObject);
 	}
 
-	private IEnumerator SpreadAttack(Bird transBird, float offset)
+	private IEnumerator SpreadAttack(Bird bird, float offset)
 	{
 		// A single projectile drops at once, straight down.
 		if(count == 1) 
 		{
-			StartCoroutine (Attack (transBird, 0));
+			StartCoroutine (Attack (bird, 0));
 		}
 		else
 		{
@@ -209,18 +209,18 @@ public class BirdSpawner : GameManagable {
 			// 0.2.
 			for (int i = -count / 2; i < count - count / 2; i++) 
 			{
-				base.StartCoroutine (Attack (transBird, offset * i));
+				base.StartCoroutine (Attack (bird, offset * i));
                 yield return new WaitForSeconds(0.1f);
 			}
 		}
 	}
 	
-	private IEnumerator Attack(Bird transBird, float xSpeed)
+	private IEnumerator Attack(Bird bird, float xSpeed)
 	{
 		GameObject projInst = Instantiate(birdPooPrefab) as GameObject;
 		_goInstances.Add(projInst);
 		projInst.hideFlags = HideFlags.HideAndDontSave;
-		projInst.transform.position = transBird.pooPosition.position;
+		projInst.transform.position = bird.pooPosition.position;
 
 		Transform trans = projInst.transform;
 

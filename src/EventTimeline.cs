@@ -29,7 +29,7 @@ public class EventTimeline : MonoBehaviour {
             // StartCoroutine runs Run up to its first yield at once, so stage 0 reaches the
             // hazards before normalization below.
             StartCoroutine(Run());
-            levelDefinition.NormalizeAllEnemyProbaility();
+            levelDefinition.NormalizeAllEnemyProbability();
         }
     }
 

@@ -347,7 +347,7 @@ public class GameManager : PreloadObject
             yield return new WaitForSeconds(0.1F);
             // Runs ten times a second. With bonusMultiplier 2 and scoreMultiply 1, that adds 20
             // points per second.
-            _scoreTracker.Score += 1 * scoreCombo.Multipler.bonusMultiplier * global::ScoreTracker.scoreMultiply;
+            _scoreTracker.Score += 1 * scoreCombo.Multiplier.bonusMultiplier * global::ScoreTracker.scoreMultiply;
         }
     }
 

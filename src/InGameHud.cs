@@ -348,7 +348,7 @@ public class InGameHud : MonoBehaviour
     {
         GenericObject scoreInstance = Instantiate(scoreLabelPrefab) as GenericObject;
         scoreInstance.Label.text = String.Format("+ {0}", score);        
-        scoreInstance.Label.color = _gameManager.ScoreCombo.Multipler.color;
+        scoreInstance.Label.color = _gameManager.ScoreCombo.Multiplier.color;
 
         // Align local position to bottomLeftPanel
         GameUtil.Attach(bottomLeftPanel.transform, scoreInstance.transform);

@@ -20,7 +20,7 @@ public class LevelDefinition : ScriptableObject {
         }
     }
 
-    public void NormalizeAllEnemyProbaility() {
+    public void NormalizeAllEnemyProbability() {
         foreach (ValueInfo info in valueInfos) {
             info.levelParameters.NormalizeEnemySpawnProbability();
         }

@@ -19,7 +19,7 @@ public class Ramen : MonoBehaviour
     public string modelName = "ramen";
     public float maxLifeTime = 20f;
     
-    private Transform _modelShuriken;
+    private Transform _modelRamen;
     private BatchRenderer _renderer;
 	private bool _destroyed;
 	private GameManager _gameManager;
@@ -37,10 +37,10 @@ public class Ramen : MonoBehaviour
         gameObject.hideFlags = HideFlags.HideInHierarchy;
 
         _renderer = _gameManager.BatchRenderer;
-        _modelShuriken = _renderer.Fetch(modelName);
+        _modelRamen = _renderer.Fetch(modelName);
         // The pooled model is reparented and put at the origin by hand here, with no scale reset.
-        _modelShuriken.parent = model.transform;
-        _modelShuriken.localPosition = Vector3.zero;
+        _modelRamen.parent = model.transform;
+        _modelRamen.localPosition = Vector3.zero;
 
 		_destroyed = false;
 		startPos = this.transform.position;
@@ -67,7 +67,7 @@ public class Ramen : MonoBehaviour
 		_destroyed = true;
         if (_renderer != null)
         {
-            _renderer.Release(modelName, _modelShuriken);
+            _renderer.Release(modelName, _modelRamen);
         }
         StopAllCoroutines();
         Destroy(collider);

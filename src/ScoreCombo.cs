@@ -18,7 +18,7 @@ public class ScoreCombo : MonoBehaviour {
     /// <summary>
     /// Level -1 means no combo and maps to the default level.
     /// </summary>
-    public ScoreComboParameters.Level Multipler {
+    public ScoreComboParameters.Level Multiplier {
         get {
             if (_currentLevel == -1)
                 return parameters.defaultLevel;

@@ -24,7 +24,7 @@ public class ScoreTracker {
         }
 
         // Example: bonusMultiplier 3 and scoreMultiply 1 give 20 × 3 × 1 = 60.
-        int score = 20 * _gameManager.ScoreCombo.Multipler.bonusMultiplier * scoreMultiply;
+        int score = 20 * _gameManager.ScoreCombo.Multiplier.bonusMultiplier * scoreMultiply;
         float showTime = 1.0f;
         _gameManager.InGameHUD.AddScore(worldPos, score, showTime);         //在指定世界座標顯示分數
         this.Score += score;
@@ -36,7 +36,7 @@ public class ScoreTracker {
             return;
         }
 
-        int score = baseScore * _gameManager.ScoreCombo.Multipler.bonusMultiplier * scoreMultiply;
+        int score = baseScore * _gameManager.ScoreCombo.Multiplier.bonusMultiplier * scoreMultiply;
         float showTime = 2.0f;
 
         _gameManager.InGameHUD.AddScore(worldPos, score, showTime);         //在指定世界座標顯示分數

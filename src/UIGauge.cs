@@ -19,7 +19,7 @@ public class UIGauge : MonoBehaviour
    
     protected void Start() 
     {
-        StartCoroutine(UpdateGaugaBar());
+        StartCoroutine(UpdateGaugeBar());
     }
 	
 	public void ClearGaugeBar()
@@ -58,7 +58,7 @@ public class UIGauge : MonoBehaviour
         }
     }
 
-    protected IEnumerator UpdateGaugaBar()
+    protected IEnumerator UpdateGaugeBar()
     {
         while (true)
         {

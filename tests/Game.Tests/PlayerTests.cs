@@ -233,15 +233,15 @@ public class PlayerTests
         ScoreCombo combo = Manager.ScoreCombo;
 
         combo.AddComboGauge(4);
-        Assert.Equal(1, combo.Multipler.bonusMultiplier);
+        Assert.Equal(1, combo.Multiplier.bonusMultiplier);
         combo.AddComboGauge(1);
-        Assert.Equal(2, combo.Multipler.bonusMultiplier);
+        Assert.Equal(2, combo.Multiplier.bonusMultiplier);
         combo.AddComboGauge(100);
-        Assert.Equal(4, combo.Multipler.bonusMultiplier);
+        Assert.Equal(4, combo.Multiplier.bonusMultiplier);
         combo.AddComboGauge(100);
         Assert.Equal(2, combo.CurrentLevel);
         combo.ResetCombo();
-        Assert.Equal(1, combo.Multipler.bonusMultiplier);
+        Assert.Equal(1, combo.Multiplier.bonusMultiplier);
     }
 
     [Fact]
