@@ -7,7 +7,7 @@ public class DynamicModelBatcher : MonoBehaviour
 	public BatchRenderer batch; 
 	public Transform root;
 	
-	private Renderer[] _allRenders;
+	private Renderer[] _allRenderers;
 	
 	public void Awake()
     {
@@ -18,16 +18,16 @@ public class DynamicModelBatcher : MonoBehaviour
 			return;
 		}
 		
-		_allRenders = root.GetComponentsInChildren<Renderer>();
+		_allRenderers = root.GetComponentsInChildren<Renderer>();
 		// Registers one model built from the first child renderer, with a pool size equal to the
 		// child count. This assumes every child renderer shares that mesh and material.
 		var newArr = new List<BatchRenderer.ModelDef>(batch.modelDefs);
 		newArr.Add(new BatchRenderer.ModelDef()
 		           {
-						mesh = _allRenders[0].GetComponent<MeshFilter>().sharedMesh,
-						material = _allRenders[0].sharedMaterial,
-						poolSize = _allRenders.Length,
-						id = _allRenders[0].name,
+						mesh = _allRenderers[0].GetComponent<MeshFilter>().sharedMesh,
+						material = _allRenderers[0].sharedMaterial,
+						poolSize = _allRenderers.Length,
+						id = _allRenderers[0].name,
 		           });
         batch.modelDefs = newArr.ToArray();
         
@@ -38,16 +38,16 @@ public class DynamicModelBatcher : MonoBehaviour
 		// original renderer so nothing is drawn twice.
 		batch.OnBatched += () =>
 		{
-			for (int idx = 0; idx < _allRenders.Length; idx++)
+			for (int idx = 0; idx < _allRenderers.Length; idx++)
 			{
 				// Every fetch uses the id of the first renderer, which matches the single ModelDef
 				// registered in Awake.
-				var instance = batch.Fetch(_allRenders[0].name);
-				instance.parent = _allRenders[idx].transform;
+				var instance = batch.Fetch(_allRenderers[0].name);
+				instance.parent = _allRenderers[idx].transform;
 				instance.localPosition = Vector3.zero;
-				instance.rotation = _allRenders[idx].transform.rotation;
+				instance.rotation = _allRenderers[idx].transform.rotation;
 				instance.localScale = Vector3.one;
-				_allRenders[idx].enabled = false;
+				_allRenderers[idx].enabled = false;
 			}
 		};
 	}
